@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class DestroyAllChildren : MonoBehaviour
+{
+
+    public void DestroyChildren()
+    {
+        // The child count is read once; Destroy is deferred to the end of the frame, so
+        // GetChild(i) stays valid throughout.
+        for (int i = 0, p = transform.childCount; i < p; i++)
+        {
+            Destroy(transform.GetChild(i).gameObject);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class JungleCrocSnappingNotifier : MonoBehaviour
+{
+    JungleCrocSnapping jungleCrocSnapping;
+
+    public string animToPlay;
+
+    private void Awake()
+    {
+        jungleCrocSnapping = GetComponentInParent<JungleCrocSnapping>();
+    }
+
+    /// <summary>
+    /// Any collider entering the trigger starts the open animation or closes the jaws.
+    /// </summary>
+    private void OnTriggerEnter2D(Collider2D col)
+    {
+        bool isOpen = jungleCrocSnapping.IsOpen;
+
+        if (isOpen)
+        {
+            jungleCrocSnapping.PlayAnim(animToPlay);
+        }
+        else
+        {
+            jungleCrocSnapping.SetTrigger("Close");
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class Parallax : MonoBehaviour
+{
+	private Transform m_cam;
+
+	private Vector3 lastPos;
+
+	private Vector3 difference = default(Vector3);
+
+	private Vector3 currentPos;
+
+	[SerializeField]
+	private Vector3 speed;
+
+	private Vector3 startingLocalPos;
+
+	[SerializeField]
+	private bool resetOnEnable = true;
+
+	private void Awake()
+	{
+		startingLocalPos = base.transform.localPosition;
+		m_cam = Camera.main.transform;
+		lastPos = m_cam.transform.position;
+	}
+
+	private void OnEnable()
+	{
+		if (resetOnEnable)
+		{
+			base.transform.localPosition = startingLocalPos;
+		}
+	}
+
+	private void Update()
+	{
+		currentPos = m_cam.position;
+		// Only the camera's movement since the previous frame is applied, so a layer moves by that
+		// delta scaled per axis by speed rather than tracking an absolute position.
+		difference = currentPos - lastPos;
+		base.transform.position += IcyUtils.ScaleVec(difference, speed);
+		lastPos = currentPos;
+	}
+}

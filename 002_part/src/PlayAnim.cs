@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PlayAnim : MonoBehaviour
+{
+	public void PlayAnimation ()
+	{
+        // Plays the state named "BoxSpin" on this object's Animator, which must exist here.
+        this.GetComponent<Animator>().Play("BoxSpin");
+	}
+}
