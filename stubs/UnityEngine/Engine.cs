@@ -82,6 +82,9 @@ namespace UnityEngine
             UnityEngine.EventSystems.EventSystem.pointerOverUI = false;
             SceneManagement.SceneManager.Reset();
             RemoteSettings.Reset();
+            Social.Reset();
+            UnityEngine.Analytics.Analytics.events.Clear();
+            Debug.errors.Clear();
             Application.Reset();
             PlayerPrefs.Reload();
         }

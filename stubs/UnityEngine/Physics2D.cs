@@ -1,7 +1,7 @@
-// Stand-in for the Unity engine's 2D physics, kept plain: no gravity and no solver. Colliders have
+// Stand-in for the Unity engine's 2D physics, kept plain: gravity but no solver. Colliders have
 // real bounds; casts report the first collider a shape moves into; each physics step moves dynamic
-// bodies by their velocity, stopping them at the first solid collider in the way, and sends the
-// trigger and collision messages of touching pairs.
+// bodies by their velocity, stopping them at the first solid collider in the way (the speed into
+// it is lost, nothing bounces), and sends the trigger and collision messages of touching pairs.
 using System;
 using System.Collections.Generic;
 
@@ -131,6 +131,8 @@ namespace UnityEngine
         public float drag;
         public float gravityScale = 1f;
         public bool freezeRotation;
+        /// <summary>The velocity at the start of the last step, before anything stopped the body.</summary>
+        internal Vector2 impactVelocity;
 
         public RigidbodyType2D bodyType { get { return m_BodyType; } set { m_BodyType = value; } }
 
@@ -221,6 +223,8 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~4;
+
+        public static Vector2 gravity = new Vector2(0f, -9.81f);
         const float Skin = 0.001f;
 
         internal static readonly List<Collider2D> s_colliders = new List<Collider2D>();
@@ -372,7 +376,12 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             foreach (Rigidbody2D body in s_bodies.ToArray())
-                if (!body.destroyed && body.Moves && body.velocity != Vector2.zero) Move(body, dt);
+            {
+                if (body.destroyed || !body.Moves) continue;
+                body.impactVelocity = body.velocity + gravity * body.gravityScale * dt;
+                body.velocity = body.impactVelocity;
+                if (body.velocity != Vector2.zero) Move(body, dt);
+            }
             UpdateContacts();
         }
 
@@ -382,6 +391,7 @@ namespace UnityEngine
             float distance = delta.magnitude;
             Vector2 dir = delta / distance;
             float allowed = distance;
+            Vector2 blockedBy = Vector2.zero;
             foreach (Collider2D own in body.GetComponentsInChildren<Collider2D>())
             {
                 if (!own.Simulated || own.isTrigger || own.attachedRigidbody != body) continue;
@@ -392,10 +402,12 @@ namespace UnityEngine
                     if (!LayersCollide(own.gameObject.layer, other.gameObject.layer)) continue;
                     float d;
                     Vector2 n;
-                    if (Sweep(b.center, b.extents, dir, allowed, other.bounds, out d, out n) && d < allowed) allowed = d;
+                    if (Sweep(b.center, b.extents, dir, allowed, other.bounds, out d, out n) && d <= allowed) { allowed = d; blockedBy = n; }
                 }
             }
             body.transform.position += (Vector3)(dir * allowed);
+            float into = Vector2.Dot(body.velocity, blockedBy);
+            if (into < 0f) body.velocity -= blockedBy * into;
         }
 
         static long Key(Collider2D a, Collider2D b)
@@ -493,7 +505,7 @@ namespace UnityEngine
             p.otherCollider = self;
             col.contacts = new[] { p };
             Rigidbody2D ra = self.attachedRigidbody, rb = other.attachedRigidbody;
-            col.relativeVelocity = (ra != null ? ra.velocity : Vector2.zero) - (rb != null ? rb.velocity : Vector2.zero);
+            col.relativeVelocity = (ra != null ? ra.impactVelocity : Vector2.zero) - (rb != null ? rb.impactVelocity : Vector2.zero);
             return col;
         }
     }

@@ -114,8 +114,7 @@ namespace UnityEngine
             if (callback != null) callback(true);
         }
 
-        /// <summary>Stand-in only: signed out, nothing reported.</summary>
-        public static void Reset()
+        internal static void Reset()
         {
             s_user = new LocalUser();
             reportedScores.Clear();
