@@ -243,7 +243,7 @@ public class CrossPromoPopUp : MonoBehaviour {
 		ShowSmallIcon(_position);
 	}
 
-	public void RemoveSmallIcon(Action onIconRemove) {
+	public void RemoveSmallIcon(Action onIconRemove = null) {
 		iconButton.onClick.RemoveAllListeners();
 		iconButtonImage.raycastTarget = false;
 		// With forced static icons there is no video to wait for, so the panel is hidden at once

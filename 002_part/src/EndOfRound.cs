@@ -82,6 +82,7 @@ public class EndOfRound : MonoBehaviour {
         }
 
         AudioController.Play("Fail");
+        PlayerController.instance.UpdateEXP();
         PlayerPrefs.SetInt("TotalUnlocks", characterUnlocks);
 
         if (GameController.instance.CoinParam >= unlockCost)

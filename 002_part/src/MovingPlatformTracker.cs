@@ -145,7 +145,7 @@ public class MovingPlatformTracker : MonoBehaviour
         }
 
         // Movement this step, e.g. from x 2.0 to 2.1 gives posDiff (0.1, 0) added to each rider.
-        posDiff = transform.xy() - lastPos;
+        posDiff = transform.position.xy() - lastPos;
 
         int playersCount = players.Count;
         if (playersCount > 0)

@@ -395,7 +395,7 @@ public class PlayerController : MonoBehaviour
             playerRigidBodys[0].AddForce(-dir * ropeForce, ForceMode2D.Impulse);
             playerRigidBodys[0].velocity = Vector2.ClampMagnitude(playerRigidBodys[0].velocity, maxRopePull);
 
-            if (Players[0].transform.position == playerPositions[0] && Players[0].currentState == PlayerObject.PlayerStates.IDLE && pullFrame
+            if (Players[0].transform.position == playerPositions[0] && Players[0].currentState == PlayerObject.PlayerStates.Grounded && pullFrame
                 && Players[1].currentState == PlayerObject.PlayerStates.Falling)
             {
                 Vector2 velocity = playerRigidBodys[0].velocity;
@@ -416,7 +416,7 @@ public class PlayerController : MonoBehaviour
             playerRigidBodys[1].AddForce(dir * ropeForce, ForceMode2D.Impulse);
             playerRigidBodys[1].velocity = Vector2.ClampMagnitude(playerRigidBodys[1].velocity, maxRopePull);
 
-            if (Players[1].transform.position == playerPositions[1] && Players[1].currentState == PlayerObject.PlayerStates.IDLE && pullFrame
+            if (Players[1].transform.position == playerPositions[1] && Players[1].currentState == PlayerObject.PlayerStates.Grounded && pullFrame
                 && Players[0].currentState == PlayerObject.PlayerStates.Falling)
             {
                 Vector2 velocity = playerRigidBodys[1].velocity;
@@ -673,7 +673,7 @@ public class PlayerController : MonoBehaviour
     [System.NonSerialized]
     public List<int> epics = new List<int>();
 
-    public void Unlock(RarityLevel level, bool eor)
+    public void Unlock(RarityLevel level, bool eor = false)
     {
         string name = string.Empty;
         if(level == RarityLevel.COMMON)

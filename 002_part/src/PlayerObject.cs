@@ -372,6 +372,7 @@ public class PlayerObject : MonoBehaviour
                 // held. hasJumped stops a second tap from re-arming it until a landing.
                 if (!hasJumped && myTurn && inputDown)
                 {
+                    if (GameController.currentState == GameStates.SOR) GameController.currentState = GameStates.PLAYING;
                     hasJumped = true;
                     m_rigidBody.freezeRotation = false;
 
@@ -842,6 +843,8 @@ public class PlayerObject : MonoBehaviour
             {
                 currentState = PlayerStates.Grounded;
                 PlayerController.instance.UpdateScore();
+                GroundScorer scorer = col.gameObject.GetComponentInParent<GroundScorer>();
+                if (scorer != null) scorer.AddScore(ref lastBlockLanded);
                 hasJumped = false;
 
                 // Rotation is locked only when the spin is already slow (under 30°/s). A

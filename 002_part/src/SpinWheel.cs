@@ -173,7 +173,7 @@ public class SpinWheel : MonoBehaviour
                 break;
         }
 
-        MonkeyUIController.instance.bitboxAnimSkip.SkipBitboxAnim();
+        MonkeyUIController.instance.caltarenAnimSkip.SkipBitboxAnim();
         StartRoundUIController.DisableSpinButton();
     }
 
