@@ -13,6 +13,8 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        string data = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+        if (!string.IsNullOrEmpty(data)) Application.persistentDataPath = data;
         Scene.Load();
         Commands.Frames(1);
         Console.WriteLine("Ready. Commands: frames N, tap [X Y], hold N [X Y], key NAME, click NAME, show, quit");
