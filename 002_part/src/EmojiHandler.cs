@@ -78,10 +78,35 @@ public class EmojiHandler : MonoBehaviour
 
     public void DrawEmojis(string EmojiToPass, EmojiHandler otherPlayer = null)
     {
+        // Each emoji shows once: a name already collected or already waiting is skipped.
+        if (allCollectedEmoji.Contains(EmojiToPass) || EmojiQueue.Contains(EmojiToPass))
+            return;
+
+        if (!CanAddEmoji())
+        {
+            EmojiQueue.Add(EmojiToPass);
+            StartCoroutine(DrawEmojiWhenAvailable(EmojiToPass, otherPlayer));
+            return;
+        }
+
+        DrawEmojisRepeatable(EmojiToPass, otherPlayer);
     }
 
     public void DrawEmojisRepeatable(string EmojiToPass, EmojiHandler otherPlayer = null)
     {
+        if (!CanAddEmoji())
+        {
+            EmojiQueue.Add(EmojiToPass);
+            StartCoroutine(DrawEmojiWhenAvailableRepeatable(EmojiToPass, otherPlayer));
+            return;
+        }
+
+        CreateEmoji(emojiDictionary[EmojiToPass]);
+        allCollectedEmoji.Add(EmojiToPass);
+        SaveEmojis();
+
+        if (otherPlayer != null)
+            otherPlayer.DrawEmojisRepeatable(EmojiToPass);
     }
 
     IEnumerator DrawEmojiWhenAvailable(string EmojisToPass, EmojiHandler otherPlayer = null)
