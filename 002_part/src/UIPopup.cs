@@ -32,9 +32,9 @@ public class UIPopup : MonoBehaviour {
 
 	void Start ()
 	{
-		leftText = LeftButton.GetComponentInChildren<Text>(true);
-		rightText = RightButton.GetComponentInChildren<Text>(true);
-		okayText = OkayButton.GetComponentInChildren<Text>(true);
+		leftText = LeftButton.GetComponentInChildren<Text>();
+		rightText = RightButton.GetComponentInChildren<Text>();
+		okayText = OkayButton.GetComponentInChildren<Text>();
 	}
 
 	public static void DisplayTextSingleButton(string description, string buttonText = "Okay", System.Action buttonCallback = null)
