@@ -288,9 +288,9 @@ public class CharacterSelect : MonoBehaviour {
 		float speed = 5;
 		float timer = 0;
 		Vector2 startPos = playerLocator.GetComponent<RectTransform>().anchoredPosition;
-		// Snaps to the nearest slot boundary, then shifts half a spacing for an even skin count so
-		// a character is centred.
-		float finalXPos = Mathf.Round(playerLocator.GetComponent<RectTransform>().anchoredPosition.x / intervals);
+		// Snaps to the nearest slot boundary (halves up), then shifts half a spacing for an even skin
+		// count so a character is centred.
+		float finalXPos = Mathf.Floor(playerLocator.GetComponent<RectTransform>().anchoredPosition.x / intervals + 0.5f);
 		finalXPos *= intervals;
 		float val = Mathf.Abs(startPos.x)/playerLocator.spacing;
 		// Fractional slot position scaled to half a spacing, then compared against 50 to choose

@@ -22,6 +22,7 @@ public class FPPUI : MonoBehaviour {
             PlayerPrefs.SetInt("FPPTime", FPPStartTime);
             PlayerPrefs.Save();
         }
+        UIHandler.FPPStartTime = FPPStartTime;
 
         // Clearing first stops repeated enables from stacking extra purchase calls on one click.
         purchaseButton.onClick.RemoveAllListeners();

@@ -28,7 +28,7 @@ public class UIHandler : MonoBehaviour
 	public GameObject challengeMode;
 
 	GameStates currentUIState;
-	public static int FPPStartTime; //Set in Start on new loading level
+	public static int FPPStartTime; //Set in Start on new loading level and when the offer shows
 	const string popupID = "KittenCharacter";
 
 	public static UIHandler instance = null;
