@@ -11,13 +11,13 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    /// <summary>Listeners added from code; Instantiate gives a copy an empty event, as in Unity.</summary>
+    /// <summary>Listeners from the scene and from code; Instantiate gives a copy an empty event.</summary>
     public class UnityEvent
     {
         readonly List<UnityAction> m_listeners = new List<UnityAction>();
         readonly List<UnityAction> m_persistent = new List<UnityAction>();
 
-        /// <summary>Stand-in only: a call wired in the scene file, which RemoveAllListeners keeps and Invoke calls first, as in Unity.</summary>
+        /// <summary>Stand-in only: a call wired in the scene, which RemoveAllListeners keeps and Invoke calls first, as in Unity.</summary>
         public void AddPersistentListener(UnityAction call) { m_persistent.Add(call); }
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
