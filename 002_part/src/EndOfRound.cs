@@ -63,6 +63,7 @@ public class EndOfRound : MonoBehaviour {
     private void Awake()
     {
         instance = this;
+        characterUnlocks = PlayerPrefs.GetInt("TotalUnlocks");
         jackPotSlider.value = PlayerPrefs.GetInt("JackpotTurns", turnsBetweenJackpot);
         // The slider shows the fraction still missing. For example, 30 coins toward a cost of 100
         // gives 1 - 0.3 = 0.7. The clamp keeps it at 0 once coins reach the cost.

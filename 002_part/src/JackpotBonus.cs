@@ -69,6 +69,7 @@ public class JackpotBonus : MonoBehaviour
             // maxCoins - 1, e.g. 100 to 499.
             coinsToAdd = Random.Range(minCoins, maxCoins);
             PlayerPrefs.SetInt("RandomCoinVal", coinsToAdd);
+            coinText.text = coinsToAdd.ToString();
 
             // Restarts the cooldown from the moment the bonus is shown, not from when it is
             // claimed.

@@ -15,14 +15,19 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         readonly List<UnityAction> m_listeners = new List<UnityAction>();
+        readonly List<UnityAction> m_persistent = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
         public void RemoveAllListeners() { m_listeners.Clear(); }
         public int listenerCount { get { return m_listeners.Count; } }
 
+        /// <summary>Stand-in only: a call wired in the scene file (persistent); RemoveAllListeners keeps it, as in Unity.</summary>
+        public void AddPersistentListener(UnityAction call) { m_persistent.Add(call); }
+
         public void Invoke()
         {
+            foreach (UnityAction call in m_persistent.ToArray()) call();
             foreach (UnityAction call in m_listeners.ToArray()) call();
         }
     }
