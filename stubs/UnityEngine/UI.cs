@@ -22,7 +22,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
         public void RemoveAllListeners() { m_listeners.Clear(); }
-        public int listenerCount { get { return m_listeners.Count; } }
 
         public void Invoke()
         {
