@@ -46,6 +46,8 @@ public static class Commands
             case "key": return Key(words);
             case "click": return Click(line.Trim().Substring(5).Trim());
             case "show": return Show();
+            case "background": Engine.ApplicationPause(true); return string.Empty;
+            case "resume": Engine.ApplicationPause(false); return string.Empty;
             case "quit": Engine.Quit(); return string.Empty;
             default: return "Unknown command: " + words[0] + "\n";
         }

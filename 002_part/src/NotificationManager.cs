@@ -11,6 +11,7 @@ public class NotificationManager
     private const string ChristmasNotificationBody = "A new Christmas Level Is Ready To Play!";
 
     bool tokenRecieved = false;
+    static int christmasNotifId;
 
     public static void Init()
     {
@@ -18,10 +19,12 @@ public class NotificationManager
 
     public static void ScheduleChristmasNotif()
     {
+        christmasNotifId = Assets.SimpleAndroidNotifications.NotificationManager.SendWithAppIcon(System.TimeSpan.FromDays(1), ChristmasNotificationHeader, ChristmasNotificationBody, Color.green, NotificationIcon.Bell);
     }
 
     public static void CancelChristmasNotif()
     {
+        Assets.SimpleAndroidNotifications.NotificationManager.Cancel(christmasNotifId);
     }
     
     public static void CancelAllNotifications()

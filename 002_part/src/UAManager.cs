@@ -60,6 +60,7 @@ public class UAManager : MonoBehaviour {
 				BaseTenjin tenjin = Tenjin.getInstance("YOUR_TENJIN_API_KEY");
 
 				tenjin.Transaction(productId, currency, 1, numPrice, null, receiptJson, receiptSignature);
+				instance.CheckForRepeatPurchase();
 			}
 			PlayerPrefs.SetInt(_Payload, 1);
 			PlayerPrefs.Save();
