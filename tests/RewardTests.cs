@@ -247,7 +247,7 @@ public class RewardTests
         Assert.Equal("Phoenix", Play.Text("RewardName"));
         Assert.Equal(1f, Play.Find("RewardBox").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime);
         Assert.Null(Play.Find("SpinButton"));
-        Play.Run("click AwesomeButton");
+        Play.Run("click AwesomeButton;click DenyNotificationsButton");
         Assert.Contains("Phoenix", SkinManager.unlockedCharacters);
 
         Play.Run(Round);
@@ -280,7 +280,7 @@ public class RewardTests
             Play.Run("click OkayButton;click SpinNowButton;frames 200");
             Assert.False(wheel.Ready);
             Assert.Equal(rarity, Revealed.rarity);
-            Play.Run("click AwesomeButton");
+            Play.Run("click AwesomeButton;click DenyNotificationsButton;click RateLaterButton");
             SpinReady();
             wheel.gameObject.SetActive(true);
         }
