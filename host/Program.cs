@@ -17,7 +17,7 @@ public static class Program
         if (!string.IsNullOrEmpty(data)) Application.persistentDataPath = data;
         Scene.Load();
         Commands.Frames(1);
-        Console.WriteLine("Ready. Commands: frames N, tap [X Y], hold N [X Y], key NAME, click NAME, show, quit");
+        Console.WriteLine("Ready. Commands: frames N, tap [X Y], hold N [X Y], key NAME, click NAME, slide NAME V, show, background, resume, quit");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -45,6 +45,7 @@ public static class Commands
             case "hold": Touch(Math.Max(1, Number(words, 1, 1)), Position(words, 2)); return string.Empty;
             case "key": return Key(words);
             case "click": return Click(line.Trim().Substring(5).Trim());
+            case "slide": return Slide(words);
             case "show": return Show();
             case "background": Engine.ApplicationPause(true); return string.Empty;
             case "resume": Engine.ApplicationPause(false); return string.Empty;
@@ -89,6 +90,20 @@ public static class Commands
             return string.Empty;
         }
         return "No button " + name + " on screen\n";
+    }
+
+    static string Slide(string[] words)
+    {
+        float value;
+        if (words.Length < 3 || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return "slide NAME VALUE\n";
+        foreach (Slider s in UnityEngine.Object.FindObjectsOfType<Slider>())
+        {
+            if (s.gameObject.name != words[1]) continue;
+            s.value = value;
+            Frames(1);
+            return string.Empty;
+        }
+        return "No slider " + words[1] + " on screen\n";
     }
 
     /// <summary>A full-screen panel that takes raycasts is in front of the world, as in the scene.</summary>
