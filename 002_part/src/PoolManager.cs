@@ -16,18 +16,7 @@ public static class PoolManager
     /// </summary>
     public static GameObject GetGameObject(GameObject prefab)
     {
-        GameObject obj = Retrieve(prefab);
-        if (obj == null)
-        {
-            obj = Create(prefab, null, true);
-        }
-        else
-        {
-            obj.transform.SetParent(null);
-        }
-
-        obj.SetActive(true);
-        return obj;
+        return GetGameObject(prefab, null, true);
     }
 
     /// <summary>
@@ -35,18 +24,8 @@ public static class PoolManager
     /// </summary>
     public static GameObject GetGameObject(GameObject prefab, Vector3 position, Transform parent)
     {
-        GameObject obj = Retrieve(prefab);
-        if (obj == null)
-        {
-            obj = Create(prefab, parent, true);
-        }
-        else
-        {
-            obj.transform.SetParent(parent);
-        }
-
+        GameObject obj = GetGameObject(prefab, parent, true);
         obj.transform.position = position;
-        obj.SetActive(true);
         return obj;
     }
 

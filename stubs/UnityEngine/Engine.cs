@@ -145,32 +145,25 @@ namespace UnityEngine
             return rt;
         }
 
-        static void Attached(Component c)
+        static void Attached(Component c) { Track(c, true); }
+
+        static void Detached(Component c) { Track(c, false); }
+
+        /// <summary>The engine's lists of the components it drives.</summary>
+        static void Track(Component c, bool add)
         {
-            MonoBehaviour mb = c as MonoBehaviour;
-            if (mb != null) s_behaviours.Add(mb);
-            Collider2D col = c as Collider2D;
-            if (col != null) Physics2D.s_colliders.Add(col);
-            Rigidbody2D rb = c as Rigidbody2D;
-            if (rb != null) Physics2D.s_bodies.Add(rb);
-            Camera cam = c as Camera;
-            if (cam != null) Camera.s_cameras.Add(cam);
-            Animator anim = c as Animator;
-            if (anim != null) Animator.s_animators.Add(anim);
+            Track(s_behaviours, c as MonoBehaviour, add);
+            Track(Physics2D.s_colliders, c as Collider2D, add);
+            Track(Physics2D.s_bodies, c as Rigidbody2D, add);
+            Track(Camera.s_cameras, c as Camera, add);
+            Track(Animator.s_animators, c as Animator, add);
         }
 
-        static void Detached(Component c)
+        static void Track<T>(List<T> list, T item, bool add) where T : class
         {
-            MonoBehaviour mb = c as MonoBehaviour;
-            if (mb != null) s_behaviours.Remove(mb);
-            Collider2D col = c as Collider2D;
-            if (col != null) Physics2D.s_colliders.Remove(col);
-            Rigidbody2D rb = c as Rigidbody2D;
-            if (rb != null) Physics2D.s_bodies.Remove(rb);
-            Camera cam = c as Camera;
-            if (cam != null) Camera.s_cameras.Remove(cam);
-            Animator anim = c as Animator;
-            if (anim != null) Animator.s_animators.Remove(anim);
+            if (item == null) return;
+            if (add) list.Add(item);
+            else list.Remove(item);
         }
 
         static void AwakeAndEnable(Component c)
