@@ -35,10 +35,10 @@ public class FlyingDragon : MonoBehaviour
     /// </summary>
     public void Init(float a_len, float a_waveHeight, float a_waveLength, int a_smoothness, float a_flyingSpeed)
     {
-        gameObject.SetActive(false);
         //Don't do any calculations if they're the same as the current values
         if (Mathf.Approximately(length, a_len) && Mathf.Approximately(waveHeight, a_waveHeight) && Mathf.Approximately(waveLength, a_waveLength) && Mathf.Approximately(lineSmoothness, a_smoothness) && Mathf.Approximately(flyingSpeed, a_flyingSpeed))
             return;
+        gameObject.SetActive(false);
 
         length = a_len;
         waveHeight = a_waveHeight;

@@ -1008,8 +1008,9 @@ public class PlayerObject : MonoBehaviour
     {
         string colliderLayer = LayerMask.LayerToName(col.gameObject.layer);
 
-        // Leaving water or sand drops the player into Falling and restores full SFX and VO volume.
-        if (colliderLayer == WaterCollisionLayer || colliderLayer == QuickSandCollisionLayer)
+        // Leaving water or sand drops a living player into Falling and restores full SFX and VO
+        // volume.
+        if (currentState != PlayerStates.Dead && (colliderLayer == WaterCollisionLayer || colliderLayer == QuickSandCollisionLayer))
         {
             currentState = PlayerStates.Falling;
             AudioController.Stop("Underwater_Loop");

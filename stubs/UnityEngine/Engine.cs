@@ -227,7 +227,7 @@ namespace UnityEngine
                 if (mb != null) StopCoroutines(mb, null, null);
             }
             foreach (Transform child in go.transform.children.ToArray())
-                if (child.gameObject.activeSelf) Deactivate(child.gameObject);
+                Deactivate(child.gameObject);
         }
 
         internal static void LiveChanged(GameObject go, bool wasLive)
