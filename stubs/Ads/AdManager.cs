@@ -96,13 +96,4 @@ public static class AdManager
         Debug.Log("[Ads] banner removed");
     }
 
-    /// <summary>Restores the defaults: ads available and completing, no banner, counters zero.</summary>
-    public static void Reset()
-    {
-        Available = true;
-        Outcome = VideoOutcome.Completed;
-        BannerShown = false;
-        VideosShown = 0;
-        InterstitialsShown = 0;
-    }
 }

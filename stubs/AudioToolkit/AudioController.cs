@@ -62,14 +62,6 @@ public static class AudioController
         return globalVolume;
     }
 
-    /// <summary>Clears all state: nothing playing, no ids recorded, default volumes.</summary>
-    public static void Reset()
-    {
-        PlayedIds.Clear();
-        playing.Clear();
-        categoryVolumes.Clear();
-        globalVolume = 1f;
-    }
 
     private static AudioObject StartSound(string audioID, Vector3 position, Transform parent)
     {

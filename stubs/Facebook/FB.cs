@@ -35,11 +35,5 @@ namespace Facebook.Unity
             Debug.Log("[Facebook] app activated");
         }
 
-        /// <summary>Back to not initialised, no activations.</summary>
-        public static void Reset()
-        {
-            IsInitialized = false;
-            ActivationCount = 0;
-        }
     }
 }

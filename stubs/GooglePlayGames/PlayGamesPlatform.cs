@@ -84,14 +84,5 @@ namespace GooglePlayGames
             Debug.Log("[PlayGames] leaderboard " + leaderboardId);
         }
 
-        /// <summary>Back to not configured or activated, nothing reported.</summary>
-        public static void Reset()
-        {
-            AchievementProgress.Clear();
-            LeaderboardsShown.Clear();
-            DebugLogEnabled = false;
-            IsActivated = false;
-            instance = null;
-        }
     }
 }

@@ -21,11 +21,4 @@ public static class NativeShare
         Debug.Log("[Share] " + body + " (file: " + filePath + ")");
     }
 
-    /// <summary>Nothing shared yet.</summary>
-    public static void Reset()
-    {
-        LastText = null;
-        LastFilePath = null;
-        ShareCount = 0;
-    }
 }

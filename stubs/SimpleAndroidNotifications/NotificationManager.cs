@@ -69,11 +69,5 @@ namespace Assets.SimpleAndroidNotifications
             Debug.Log("[Notifications] cancelled all");
         }
 
-        /// <summary>Nothing scheduled; ids start again from 1.</summary>
-        public static void Reset()
-        {
-            Scheduled.Clear();
-            lastId = 0;
-        }
     }
 }

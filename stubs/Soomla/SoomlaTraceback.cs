@@ -75,13 +75,6 @@ namespace Soomla.Traceback
             Debug.Log(line.ToString());
         }
 
-        /// <summary>Not started: no key, no integrations.</summary>
-        public static void Reset()
-        {
-            AppKey = null;
-            IsInitialized = false;
-            integrations.Clear();
-        }
 
         // Each non-abstract subclass is reached through its own static Instance property, public
         // or not; a subclass without one is skipped.

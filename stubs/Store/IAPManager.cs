@@ -45,11 +45,4 @@ public static class IAPManager
         approvedForTest.Add(productId);
     }
 
-    /// <summary>Clears the records and any approval not yet used.</summary>
-    public static void Reset()
-    {
-        BoughtProducts.Clear();
-        RefusedProducts.Clear();
-        approvedForTest.Clear();
-    }
 }

@@ -34,11 +34,6 @@ public static class Tenjin
         return instance;
     }
 
-    /// <summary>Forgets every instance; the next getInstance makes a new one.</summary>
-    public static void Reset()
-    {
-        instances.Clear();
-    }
 }
 
 /// <summary>The Tenjin instance used here: records each call and prints a line.</summary>
