@@ -64,7 +64,6 @@ namespace UnityEngine
         public bool GetBool(string name) { object v; return m_params.TryGetValue(name, out v) && v is bool && (bool)v; }
         public void SetFloat(string name, float value) { m_params[name] = value; }
         public float GetFloat(string name) { object v; return m_params.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-        public void SetInteger(string name, int value) { m_params[name] = value; }
 
         /// <summary>A trigger stays set; one that names a clip plays it.</summary>
         public void SetTrigger(string name)

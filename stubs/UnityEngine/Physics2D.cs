@@ -78,8 +78,6 @@ namespace UnityEngine
             }
             return false;
         }
-
-        public bool IsTouchingLayers() { return IsTouchingLayers(~0); }
     }
 
     public class BoxCollider2D : Collider2D
@@ -222,8 +220,6 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~4;
-
         public static Vector2 gravity = new Vector2(0f, -9.81f);
         const float Skin = 0.001f;
 
@@ -337,9 +333,6 @@ namespace UnityEngine
             if (best.collider == null) best.distance = 0f;
             return best;
         }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {

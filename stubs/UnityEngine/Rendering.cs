@@ -36,8 +36,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
     }
 
     public class RenderTexture : Texture
@@ -255,13 +253,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < m_Positions.Length && i < positions.Length; i++) m_Positions[i] = positions[i];
         }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
-        }
     }
 
     public class ParticleSystem : Component
@@ -281,7 +272,6 @@ namespace UnityEngine
         public float startSize { get { return m_StartSize; } set { m_StartSize = value; } }
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
-        public int particleCount { get { return m_particles.Length; } }
 
         internal override void OnEnableInternal()
         {

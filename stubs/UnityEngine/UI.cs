@@ -20,7 +20,6 @@ namespace UnityEngine.Events
         /// <summary>Stand-in only: a call wired in the scene, which RemoveAllListeners keeps and Invoke calls first, as in Unity.</summary>
         public void AddPersistentListener(UnityAction call) { m_persistent.Add(call); }
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
         public void RemoveAllListeners() { m_listeners.Clear(); }
 
         public void Invoke()
