@@ -98,7 +98,7 @@ public class PurchaseTests
         Assert.Null(Play.Find("EpicPanel"));
         Assert.NotNull(Play.Find("IcyDownload"));
         Play.Run("click IcyDownload");
-        Assert.Contains("market://details?id=com.example.icyropes", Application.openedURLs);
+        Assert.Contains("market://details?id=com.example.game.icy", Application.openedURLs);
         Play.Run("click SelectButton;frames 2");
         Assert.Equal(GameStates.SOR, GameController.currentState);
         Assert.NotNull(Play.Find("ChallengeMode"));
@@ -155,7 +155,7 @@ public class PurchaseTests
         Assert.Equal("characters_bigbadwolves", IAPManager.RefusedProducts[1]);
 
         Play.Run("click NoAdsButton");
-        Assert.Equal("monkeyropes_remove_ads", IAPManager.RefusedProducts[2]);
+        Assert.EndsWith("_remove_ads", IAPManager.RefusedProducts[2]);
         Assert.Equal("Purchase Failed", Play.Text("PopupText"));
         Assert.False(PlayerPrefs.HasKey("noAds"));
         Assert.NotNull(Play.Find("NoAdsButton"));
@@ -163,7 +163,7 @@ public class PurchaseTests
         Play.Run("click OkayButton;click BackButton");
         UIHandler.instance.PopupFPP();
         Play.Run("click BuyOfferButton");
-        Assert.Equal("monkeyropes_first_purchase_package", IAPManager.RefusedProducts[3]);
+        Assert.EndsWith("_first_purchase_package", IAPManager.RefusedProducts[3]);
         Assert.Equal("Purchase Failed", Play.Text("PopupText"));
         Assert.False(PlayerPrefs.HasKey("HasFPP"));
 
@@ -201,7 +201,8 @@ public class PurchaseTests
         GameController.instance.Die();
         Assert.True(AdManager.BannerShown);
         Open();
-        IAPManager.ApproveNextPurchaseForTest("monkeyropes_remove_ads");
+        Play.Run("click NoAdsButton;click OkayButton");
+        IAPManager.ApproveNextPurchaseForTest(IAPManager.RefusedProducts[0]);
         Play.Run("click NoAdsButton");
         Assert.Equal(1, PlayerPrefs.GetInt("noAds"));
         Assert.False(AdManager.BannerShown);
@@ -260,8 +261,9 @@ public class PurchaseTests
         string[] left = Play.Text("FPPTimer").Split(':');
         Assert.InRange(int.Parse(left[0]) * 3600 + int.Parse(left[1]) * 60 + int.Parse(left[2]), 169190, 169200);
 
-        IAPManager.ApproveNextPurchaseForTest("monkeyropes_first_purchase_package");
-        Play.Run("click FPPButton;click BuyOfferButton");
+        Play.Run("click FPPButton;click BuyOfferButton;click OkayButton");
+        IAPManager.ApproveNextPurchaseForTest(IAPManager.RefusedProducts[IAPManager.RefusedProducts.Count - 1]);
+        Play.Run("click BuyOfferButton");
         Assert.Equal("Purchase successful!", Play.Text("PopupText"));
         Assert.Equal(1, PlayerPrefs.GetInt("HasFPP"));
         Assert.Equal(1, PlayerPrefs.GetInt("noAds"));

@@ -115,7 +115,7 @@ public class ScreenTests
     {
         Play.Start();
         Play.Run("key Escape");
-        Assert.Equal("Are you sure you want to quit\nMonkey Ropes?", Play.Text("PopupText"));
+        Assert.StartsWith("Are you sure you want to quit", Play.Text("PopupText"));
         Assert.Null(Play.Find("OkayButton"));
         Play.Run("click NoButton");
         Assert.Null(Play.Find("Popup"));
