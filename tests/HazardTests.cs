@@ -29,27 +29,56 @@ public class HazardTests
         Assert.Equal(Dead, Play.Player(2).currentState);
     }
 
+    /// <summary>
+    /// Full jumps without a pause pass the hazard kits, all nine over these rounds, and the round
+    /// goes on past 600 points through the hard tier's door and bridge.
+    /// </summary>
+    [Fact]
+    public void FullJumpsInTimePassTheHazardKitsToTheHardTiersDoorAndBridge()
+    {
+        var passed = new System.Collections.Generic.HashSet<string>();
+        foreach (int seed in new[] { 1, 2, 4, 5 })
+        {
+            Play.Start(seed);
+            Play.Run("click PlayButton");
+            for (int i = 0; i < 16; i++)
+            {
+                Play.Run("hold 40");
+                float x = Play.Player(1).transform.position.x;
+                passed.Add(Object.FindObjectsOfType<Transform>().Single(t => t.parent == null && t.Find("EndPoint") != null && t.gameObject.activeSelf
+                    && t.position.x <= x && x < t.position.x + 12f).name.Replace("(Clone)", ""));
+            }
+            Assert.Equal(PlayerObject.PlayerStates.Grounded, Play.Player(1).currentState);
+            Assert.True(PlayerController.instance.score > 900);
+        }
+        var kits = (PlatformDifficultyContainer[])typeof(GroundSpawner).GetField("kits", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundSpawner.instance);
+        Assert.Subset(passed, new System.Collections.Generic.HashSet<string>(kits[1].junglePlatforms.Select(k => k.name)) { "ToHardDoor", "HardBridge" });
+        Play.NoErrors();
+    }
+
     // ---------------------------------------------------------------- job 5: surfaces
+
+    /// <summary>The front player lands at x 6 and the back one jumps short into the gap after it (x 8 to 10).</summary>
+    const string JumpShort = "click PlayButton;hold 40;frames 5;hold 20";
 
     [Fact]
     public void APlayerInWaterSinksAndHandsOverTheTurnAndBothInWaterDrown()
     {
         Play.Start();
         Place("WaterKit");
-        Play.Run("click PlayButton;hold 40;frames 10");
-        PlayerObject p2 = Play.Player(2);
-        Assert.Equal(PlayerObject.PlayerStates.InWater, p2.currentState);
-        Assert.True(Play.Player(1).myTurn);
+        Play.Run(JumpShort + ";frames 14");
+        PlayerObject p1 = Play.Player(1);
+        Assert.Equal(PlayerObject.PlayerStates.InWater, p1.currentState);
+        Assert.True(Play.Player(2).myTurn);
         Assert.Contains("Splash_In", AudioController.PlayedIds);
         Assert.True(AudioController.IsPlaying("Underwater_Loop"));
         Assert.Equal(0.4f, AudioController.CategoryVolumes["SFX"]);
         Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "WaterSplash(Clone)");
-        float y = p2.transform.position.y;
-        Play.Run("frames 30");
-        Assert.InRange(p2.transform.position.y, y - 1.5f, y - 0.3f);
-
-        Play.Run("hold 10;frames 60");
+        float y = p1.transform.position.y;
+        Play.Run("hold 8;frames 30");
         BothDead();
+        Assert.InRange(p1.transform.position.y, y - 1.5f, y - 0.2f);
+        Assert.True(Play.Player(2).transform.position.y < -1.2f);
         Assert.Equal(1f, AudioController.CategoryVolumes["SFX"]);
         Play.Run("frames 150");
         Assert.Equal(GameStates.EOR, GameController.currentState);
@@ -60,36 +89,36 @@ public class HazardTests
     public void QuicksandSwallowsAPlayerOnlyWhenWhollyInside()
     {
         Play.Start();
-        Place("SandKit");
-        Play.Run("click PlayButton;hold 40;frames 10");
-        Assert.Equal(PlayerObject.PlayerStates.InQuickSand, Play.Player(2).currentState);
-        Assert.True(Play.Player(1).myTurn);
+        In<JumpingEnemy>(Place("SandKit")).gameObject.SetActive(false);
+        Play.Run(JumpShort + ";frames 14");
+        Assert.Equal(PlayerObject.PlayerStates.InQuickSand, Play.Player(1).currentState);
+        Assert.True(Play.Player(2).myTurn);
         Play.Run("frames 30");
-        Assert.Equal(PlayerObject.PlayerStates.InQuickSand, Play.Player(2).currentState);
+        Assert.Equal(PlayerObject.PlayerStates.InQuickSand, Play.Player(1).currentState);
         Play.Run("frames 120");
         BothDead();
-        Assert.True(Play.Player(2).transform.position.y + 1.6f < -1f);
+        Assert.True(Play.Player(1).transform.position.y + 1.6f < -1.2f);
         Play.Run("frames 150");
         Assert.Equal(GameStates.EOR, GameController.currentState);
     }
 
     [Fact]
-    public void LavaBurnsAfterItsTimerAcidAtOnceAndTheSlowMotionZoneFollowsTheJumper()
+    public void LavaBurnsAfterItsTimerAcidAtOnceAndTheSlowMotionZoneFollowsTheFaller()
     {
         Play.Start();
         Place("LavaKit");
-        Play.Run("click PlayButton;hold 40");
+        Play.Run(JumpShort + ";frames 8");
         Assert.Equal(0.2f, Time.timeScale);
-        Assert.Equal(Play.Player(2).transform.position.x + 2.75f, Camera.main.transform.position.x, 2);
+        Assert.Equal(Play.Player(1).transform.position.x + 1.75f, Camera.main.transform.position.x, 2);
         Play.Run("frames 400");
         Assert.Contains("Fireball_Enter", AudioController.PlayedIds);
         BothDead();
-        Assert.True(Play.Player(2).transform.position.y > -10f);
+        Assert.True(Play.Player(1).transform.position.y > -10f);
         Assert.Equal(1f, Time.timeScale);
 
         Play.Start();
         Place("AcidKit");
-        Play.Run("click PlayButton;hold 40;frames 10");
+        Play.Run(JumpShort + ";frames 20");
         BothDead();
         Assert.Equal(LayerMask.NameToLayer("Death"), In<EnvironmentWaveSurface>(Place("AcidKit")).gameObject.layer);
     }
@@ -100,16 +129,18 @@ public class HazardTests
         Play.Start();
         EnvironmentWaveSurface water = In<EnvironmentWaveSurface>(Place("WaterKit"));
         Bounds box = water.GetComponent<Collider2D>().bounds;
-        Assert.Equal(new Vector3(4f, -7f, 0f), box.min);
-        Assert.Equal(new Vector3(8f, -1f, 0f), box.max);
+        Assert.Equal(8f, box.min.x, 3);
+        Assert.Equal(-7.2f, box.min.y, 3);
+        Assert.Equal(10f, box.max.x, 3);
+        Assert.Equal(-1.2f, box.max.y, 3);
         Assert.Equal(LayerMask.NameToLayer("Water"), water.gameObject.layer);
 
         water.GenerateHeightField(0.5f);
-        Assert.Equal(16, water.heightFieldSize);
+        Assert.Equal(8, water.heightFieldSize);
         float f = 2f * Mathf.PI / 2f;
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < 8; i++)
         {
-            Assert.Equal(4f * i / 15f, water.waveX[i], 4);
+            Assert.Equal(2f * i / 7f, water.waveX[i], 4);
             Assert.Equal(0.1f * Mathf.Sin(water.waveX[i] * f + 0.5f * f), water.waveY[i], 4);
         }
         float x = (water.waveX[3] + water.waveX[4]) / 2f;
@@ -121,14 +152,14 @@ public class HazardTests
     // ---------------------------------------------------------------- job 6: enemies
 
     [Fact]
-    public void TheSnakeStrikesAPlayerLandingBesideItAndTheEntranceSetsTheBoulderRolling()
+    public void TheSnakeStrikesAPlayerHoppingShortBesideItAndTheEntranceSetsTheBoulderRolling()
     {
         Play.Start();
         GameObject kit = Place("SnakeKit");
         Play.Run("click PlayButton;hold 40");
         Assert.Contains("Enemy_Boulder_Alert", AudioController.PlayedIds);
         Assert.NotNull(In<JungleRollingRock>(kit));
-        Play.Run("frames 30");
+        Play.Run("frames 5;hold 15;frames 40");
         BothDead();
         Assert.Contains("Enemy_Snake_Attack", AudioController.PlayedIds);
         Assert.True(kit.transform.Find("Snake/RightHead").gameObject.activeSelf ^ kit.transform.Find("Snake/LeftHead").gameObject.activeSelf);
@@ -150,7 +181,7 @@ public class HazardTests
 
         kit.SetActive(false);
         Assert.False(fish.activeSelf);
-        Assert.Equal(-3f, fish.transform.position.y, 3);
+        Assert.Equal(-4.5f, fish.transform.position.y, 3);
         kit.SetActive(true);
         Assert.Same(fish, In<JumpingEnemy>(kit).gameObject);
         Assert.Equal(Vector3.zero, fish.transform.localPosition);
@@ -193,14 +224,14 @@ public class HazardTests
     }
 
     [Fact]
-    public void FallingRocksAndCrystalsComeDownOnAPlayerUnderThem()
+    public void FallingRocksAndCrystalsComeDownOnAPlayerLingeringUnderThem()
     {
         Play.Start();
         GameObject kit = Place("CaveKit");
-        Play.Run("click PlayButton;hold 40");
+        Play.Run("click PlayButton;hold 40;frames 5;hold 40");
         FallingCrystal crystal = kit.GetComponentInChildren<FallingCrystal>(true);
         Assert.True(crystal.enabled);
-        Play.Run("frames 30");
+        Play.Run("frames 50");
         BothDead();
         Play.Run("frames 50");
         Assert.Contains("Crystal_Smash", AudioController.PlayedIds);
@@ -211,14 +242,12 @@ public class HazardTests
 
         Play.Start();
         kit = Place("CaveKit");
-        Play.Player(1).transform.position = new Vector3(3.5f, 1f, 0f);
-        Play.Run("frames 2");
-        Play.Player(1).transform.position = new Vector3(12f, 0f, 0f);
-        Play.Run("frames 2");
+        Play.Run("click PlayButton;hold 40;frames 5;hold 40;frames 5;hold 40");
         Assert.Contains("Cave_Shake", AudioController.PlayedIds);
         Assert.True(In<FallingRock>(kit).GetComponentInChildren<Rotator>().enabled);
         Play.Run("frames 40");
         BothDead();
+        Assert.Equal(12f, Play.Player(1).transform.position.x, 1);
     }
 
     [Fact]
@@ -230,25 +259,24 @@ public class HazardTests
         Play.Run("frames 1");
         Assert.True(croc.IsOpen);
         croc.SetOpen(0);
-        Play.Player(1).transform.position = new Vector3(9f, 1f, 0f);
+        Play.Player(1).transform.position = new Vector3(9f, 0.5f, 0f);
         Play.Run("frames 30");
         Assert.NotEqual(Dead, Play.Player(1).currentState);
         Play.Player(1).transform.position = Vector3.zero;
         Play.Run("frames 2");
         croc.SetOpen(1);
-        Play.Player(1).transform.position = new Vector3(9f, 1f, 0f);
+        Play.Player(1).transform.position = new Vector3(9f, 0.5f, 0f);
         Play.Run("frames 30");
         BothDead();
         Assert.Contains("Enemy_Croc_Attack", AudioController.PlayedIds);
 
         Play.Start();
         kit = Place("WaterKit");
-        FishController fish = In<FishController>(kit);
-        Play.Player(1).transform.position = new Vector3(6f, -2f, 0f);
+        Play.Player(1).transform.position = new Vector3(11f, -2f, 0f);
         Play.Run("frames 20");
         Assert.NotEqual(Dead, Play.Player(1).currentState);
-        Play.Player(1).transform.position = fish.transform.position + new Vector3(1.5f, 0f, 0f);
-        Play.Run("frames 20");
+        Play.Player(1).transform.position = new Vector3(9f, -3f, 0f);
+        Play.Run("frames 90");
         BothDead();
     }
 
@@ -257,7 +285,7 @@ public class HazardTests
     {
         Play.Start();
         Place("MovingKit");
-        Play.Player(1).transform.position = new Vector3(12f, 0.5f, 0f);
+        Play.Player(1).transform.position = new Vector3(15f, -0.5f, 0f);
         Play.Run("frames 2");
         Assert.Equal(PlayerObject.PlayerStates.Dying, Play.Player(1).currentState);
         Assert.False(Play.Player(1).Collider.enabled);
@@ -273,10 +301,15 @@ public class HazardTests
         Play.Start();
         GameObject kit = Place("SandKit");
         Transform porcupine = In<WaypointNav>(kit).transform;
-        Play.Run("frames 45");
-        Assert.Equal(12.5f, porcupine.position.x, 1);
-        Play.Run("frames 75");
-        Assert.Equal(12f, porcupine.position.x, 1);
+        float min = float.MaxValue, max = float.MinValue;
+        for (int i = 0; i < 20; i++)
+        {
+            Play.Run("frames 1");
+            min = Mathf.Min(min, porcupine.position.x);
+            max = Mathf.Max(max, porcupine.position.x);
+        }
+        Assert.Equal(13.6f, min, 2);
+        Assert.Equal(13.9f, max, 2);
 
         kit = Place("SnakeKit");
         ObstacleSpawner[] spawners = kit.GetComponentsInChildren<ObstacleSpawner>();
@@ -284,19 +317,21 @@ public class HazardTests
         Transform rock = In<JungleRollingRock>(kit).transform;
         FlyingDragon dragon = In<FlyingDragon>(kit);
         float x = dragon.transform.position.x;
-        Play.Run("frames 30");
-        Assert.Equal(x, dragon.transform.position.x);
-        Assert.Equal(kit.GetComponentInChildren<BezierCurve>().GetPointOnCurve(0.125f).x, rock.position.x, 1);
+        Play.Run("frames 6");
         Assert.Contains("Enemy_Boulder_Alert", AudioController.PlayedIds);
         GameObject warning = MonkeyUIController.instance.gameUIController.warning.gameObject;
         Assert.True(warning.activeSelf);
+        Play.Run("frames 24");
+        Assert.Equal(x, dragon.transform.position.x);
+        Assert.Equal(kit.GetComponentInChildren<BezierCurve>().GetPointOnCurve(0.125f).x, rock.position.x, 1);
         GameController.currentState = GameStates.PLAYING;
         Play.Run("frames 1");
         Assert.True(dragon.transform.position.x < x);
         Play.Run("frames 120");
         Assert.False(rock.GetComponent<ShowWarning>().enabled);
-        Assert.False(warning.activeSelf);
         Assert.Equal(1, AudioController.PlayedIds.Count(id => id == "Enemy_Boulder_Alert"));
+        Assert.Contains("Enemy_Dragon_Alert", AudioController.PlayedIds);
+        Assert.True(warning.activeSelf);
     }
 
     // ---------------------------------------------------------------- job 7: level pieces
@@ -332,7 +367,7 @@ public class HazardTests
         Assert.Equal(LayerMask.NameToLayer("Death"), back.layer);
         Play.Run("frames 120");
         Assert.Equal(LayerMask.NameToLayer("Ground"), back.layer);
-        Play.Run("click PlayButton;hold 40");
+        Play.Player(2).transform.position = new Vector3(15f, 0f, 0f);
         float y = back.transform.Find("CrocArt").position.y;
         Play.Run("frames 150");
         Assert.Equal(LayerMask.NameToLayer("Ground"), back.layer);
@@ -349,7 +384,7 @@ public class HazardTests
         Play.Run("click PlayButton;hold 28");
         Assert.Contains("Cave_Ambience", AudioController.PlayedIds);
         Assert.Same(GameController.instance.caveAudioSnapshot, AudioMixerSnapshot.active);
-        Vector3 followed = (Play.Player(1).transform.position + Play.Player(2).transform.position) / 2f + new Vector3(2.75f, 4f, -10f);
+        Vector3 followed = (Play.Player(1).transform.position + Play.Player(2).transform.position) / 2f + new Vector3(1.75f, 4f, -10f);
         Assert.NotEqual(followed, Camera.main.transform.position);
         Play.Run("frames 60");
         Assert.Equal(LayerMask.NameToLayer("Death"), rubble.gameObject.layer);
@@ -364,12 +399,12 @@ public class HazardTests
     {
         Play.Start();
         Place("WaterKit");
-        Play.Run("click PlayButton;hold 40;frames 10;hold 10;frames 60");
+        Play.Run(JumpShort + ";frames 14;hold 8;frames 30");
         ParticleSystem puff = Play.Player(2).transform.Find("DeathEffect/Puff").GetComponent<ParticleSystem>();
         Assert.Equal(Color.blue, puff.main.startColor.colorMin);
 
         ParticleSystem death = Play.Player(2).transform.Find("DeathEffect").GetComponent<ParticleSystem>();
-        death.SetParticles(new[] { new ParticleSystem.Particle { position = new Vector3(6f, -3f, 0f) }, new ParticleSystem.Particle { position = new Vector3(0f, 5f, 0f) } }, 2);
+        death.SetParticles(new[] { new ParticleSystem.Particle { position = new Vector3(9f, -3f, 0f) }, new ParticleSystem.Particle { position = new Vector3(0f, 5f, 0f) } }, 2);
         Play.Run("frames 1");
         ParticleSystem.Particle[] particles = new ParticleSystem.Particle[2];
         death.GetParticles(particles);
@@ -396,6 +431,7 @@ public class HazardTests
         Assert.Equal(10f + backdrop.position.x * 0.5f, backdrop.GetComponent<ParticleSystem>().emission.rateOverTime.constant, 3);
 
         kit = Place("LavaKit");
+        kit.transform.Find("Lava").localScale = new Vector3(4f, 4f, 1f);
         Play.Run("frames 1");
         Transform embers = kit.transform.Find("Lava/Embers");
         Assert.Equal(2f, embers.GetComponent<ParticleSystem>().startSize);

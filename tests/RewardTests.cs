@@ -317,6 +317,8 @@ public class RewardTests
         int offer = int.Parse(Play.Text("BonusCoins"));
         TapToucan();
         Assert.Equal("Watch an ad for # coins?", Play.Text("PopupText"));
+        Assert.Equal(GameStates.SOR, GameController.currentState);
+        Assert.Equal(-1.5f, Play.Player(2).transform.position.x);
         Assert.Contains("Ad_Goat", AudioController.PlayedIds);
         Play.Run("click YesButton");
         Assert.Equal(offer, GameController.instance.CoinParam);

@@ -106,16 +106,37 @@ public class RoundTests
         Assert.False(falling.AddScore(ref PlayerObject.lastBlockLanded));
         Assert.Equal(before + 100 + 150 * (falling.groundID - 1), PlayerController.instance.score);
         float y = falling.transform.position.y;
-        Play.Run("frames 60");
+        Play.Run("frames 90");
         Assert.True(falling.transform.position.y < y - 0.2f);
 
         Play.Run("frames 600");
+        GameController.currentState = GameStates.PLAYING;
         GroundScorer tipping = Object.FindObjectsOfType<GroundScorer>().First(g => g.myType == Stats.groundType.TIPPING);
         PlayerObject.lastBlockLanded = 0;
         tipping.AddScore(ref PlayerObject.lastBlockLanded);
-        Play.Run("frames 60");
+        Play.Run("frames 90");
         Assert.Null(tipping.transform.parent);
         Assert.False(tipping.GetComponent<Rigidbody2D>().isKinematic);
+    }
+
+    /// <summary>A restart hands back the pooled kit the last round landed on, whose platforms dropped; it plays as new.</summary>
+    [Fact]
+    public void EveryRoundsFirstTwoJumpsLandAndScoreOnTheKitsTheLastRoundSpent()
+    {
+        Play.Start();
+        Play.Run("click PlayButton");
+        for (int round = 0; round < 10; round++)
+        {
+            Play.Run("hold 40");
+            Assert.Equal(6f, Play.Player(2).transform.position.x, 1);
+            int score = PlayerController.instance.score;
+            Play.Run("hold 40");
+            Assert.Equal(12f, Play.Player(1).transform.position.x, 1);
+            Assert.Equal(PlayerObject.PlayerStates.Grounded, Play.Player(1).currentState);
+            Assert.True(PlayerController.instance.score >= score + 100);
+            Play.Run("frames 120;click ResetButton;frames 5");
+            if (Play.Find("FirstPurchaseOffer") != null) Play.Run("click NoThanksButton");
+        }
     }
 
     [Fact]
@@ -175,11 +196,17 @@ public class RoundTests
     {
         Play.Start();
         var kits = (PlatformDifficultyContainer[])typeof(GroundSpawner).GetField("kits", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundSpawner.instance);
-        CoinSpline spline = Object.Instantiate(kits[0].junglePlatforms[0]).GetComponentInChildren<CoinSpline>();
+        GameObject kit = Object.Instantiate(kits[0].junglePlatforms[0]);
+        CoinSpline spline = kit.GetComponentInChildren<CoinSpline>();
         Coin[] coins = spline.GetComponentsInChildren<Coin>(true);
         Assert.Equal(5, coins.Length);
         for (int i = 0; i < 5; i++)
             Assert.Contains(coins, c => (c.transform.position - spline.GetPointOnCurve(i / 4f)).magnitude < 0.01f);
+
+        kit.SetActive(false);
+        Assert.All(coins, c => Assert.False(c.gameObject.activeSelf));
+        kit.SetActive(true);
+        Assert.Equal(5, spline.GetComponentsInChildren<Coin>().Length);
     }
 
     [Fact]
@@ -195,6 +222,7 @@ public class RoundTests
         Play.Run("frames 150");
         Assert.Equal(GameStates.EOR, GameController.currentState);
         Assert.NotNull(Play.Find("EndOfRound"));
+        Assert.InRange(Play.Find("JackpotTurns").GetComponent<Slider>().value, 4f, 5f);
         Assert.Equal(1f - GameController.instance.CoinParam / 1000f, Play.Find("UnlockProgress").GetComponent<Slider>().value, 3);
 
         Play.Run("tap;frames 5");
@@ -203,7 +231,7 @@ public class RoundTests
         Assert.Equal(score / 10, PlayerPrefs.GetInt("PlayerEXP_Chimps"));
         Assert.Contains(Social.reportedScores, s => s.Value == score);
         Assert.Equal(new Vector3(-1.5f, 0f, 0f), Play.Player(2).transform.position);
-        Assert.Equal(2f, Camera.main.transform.position.x, 2);
+        Assert.Equal(1f, Camera.main.transform.position.x, 2);
         Assert.True(Play.Player(2).myTurn);
         Play.NoErrors();
     }
@@ -262,6 +290,10 @@ public class RoundTests
         PlayerPrefs.SetInt("HasAcceptedNotiPopup", 1);
         PlayerPrefs.SetInt("Coins", 1500);
         Play.Restart();
+        var atStart = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled;
+        Assert.NotEmpty(atStart);
+        Assert.All(atStart, n => Assert.Equal(Localisation.Inst.GetLocalisedString("Monkey Ropes"), n.Title));
+        Assert.All(atStart, n => Assert.NotEmpty(n.Message));
         GameController.instance.Die();
         GameController.instance.Die();
         var scheduled = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled;

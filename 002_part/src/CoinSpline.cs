@@ -41,6 +41,14 @@ public class CoinSpline : BezierCurve
 
     private void OnDisable()
     {
+        // Coins still under the arc go back to the pool; the next showing takes its own again.
+        for (int i = 0; i < myCoins.Length; i++)
+        {
+            if (myCoins[i] != null && myCoins[i].transform.parent == transform)
+            {
+                PoolManager.Recycle(myCoins[i]);
+            }
+        }
     }
 
     private void OnValidate()

@@ -156,10 +156,9 @@ public class GameController : MonoBehaviour
             // Cancelling first makes each round replace the pending notifications instead of
             // adding to them.
             NotificationManager.CancelAllNotifications();
-            SendNotifications();
-            // The text is re-picked after scheduling, so each schedule uses the strings chosen on
-            // the previous call.
+            // The text is picked before scheduling, so each schedule uses newly chosen strings.
             UpdateNotificationText();
+            SendNotifications();
         }
     }
 

@@ -23,6 +23,9 @@ public class GroundScorer : MonoBehaviour
     Collider2D col;
     Vector3 rotationPoint;
     Vector3 startPos;
+    Transform startParent;
+    Vector3 startLocalPos;
+    Quaternion startLocalRot;
     GameObject cameraObj;
 
     public int coinChance;
@@ -36,6 +39,11 @@ public class GroundScorer : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        // Kept so that a platform handed back by the pool is laid again as it was placed.
+        startParent = transform.parent;
+        startLocalPos = transform.localPosition;
+        startLocalRot = transform.localRotation;
+
         //Get our mats and the children renderers to check when we have been hit
         childRenderers = GetComponentsInChildren<MeshRenderer>();
         foreach(Renderer rend in childRenderers)
@@ -88,6 +96,13 @@ public class GroundScorer : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // A platform that tipped out of its kit goes back into it when a new round lays the ground.
+        if (transform.parent != startParent && GameController.currentState == GameStates.SOR)
+        {
+            transform.SetParent(startParent, false);
+            LayAsPlaced();
+        }
+
         //Check if we've been landed on, if we have run the corutine and
         //set PointHasBeenGiven to false to break the loop
         if (PointHasBeenGiven)
@@ -162,6 +177,29 @@ public class GroundScorer : MonoBehaviour
 
                     break;
             }
+        }
+    }
+
+    void OnDisable()
+    {
+        LayAsPlaced();
+    }
+
+    /// <summary>
+    /// A landed platform, hidden with its kit when the pool takes the kit back, is laid again as it
+    /// was placed, so the kit plays as a new one when it is handed out again.
+    /// </summary>
+    void LayAsPlaced()
+    {
+        if (PointHasBeenGiven)
+        {
+            PointHasBeenGiven = false;
+            eventTimer = 0f;
+            startPos = Vector3.zero;
+            transform.localPosition = startLocalPos;
+            transform.localRotation = startLocalRot;
+            m_rigidBody.isKinematic = true;
+            m_rigidBody.velocity = Vector2.zero;
         }
     }
 
