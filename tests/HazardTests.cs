@@ -107,7 +107,7 @@ public class HazardTests
     {
         Play.Start();
         Place("LavaKit");
-        Play.Run(JumpShort + ";frames 8");
+        Play.Run(JumpShort + ";frames 10");
         Assert.Equal(0.2f, Time.timeScale);
         Assert.Equal(Play.Player(1).transform.position.x + 1.75f, Camera.main.transform.position.x, 2);
         Play.Run("frames 400");
