@@ -8,7 +8,7 @@ public class HazardTests
 {
     static readonly PlayerObject.PlayerStates Dead = PlayerObject.PlayerStates.Dead;
 
-    /// <summary>Puts the hazard kit where the first kit lies (x 3), so the first jump lands in its hazard.</summary>
+    /// <summary>Puts the hazard kit where the first kit lies (x 3), so the first full jumps land on its platforms (x 6 and 12).</summary>
     static GameObject Place(string name)
     {
         var kits = (PlatformDifficultyContainer[])typeof(GroundSpawner).GetField("kits", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundSpawner.instance);
