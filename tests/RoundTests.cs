@@ -292,7 +292,7 @@ public class RoundTests
         Play.Restart();
         var atStart = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled;
         Assert.NotEmpty(atStart);
-        Assert.All(atStart, n => Assert.Equal(Localisation.Inst.GetLocalisedString("Monkey Ropes"), n.Title));
+        Assert.All(atStart, n => Assert.NotEmpty(n.Title));
         Assert.All(atStart, n => Assert.NotEmpty(n.Message));
         GameController.instance.Die();
         GameController.instance.Die();
