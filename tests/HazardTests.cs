@@ -11,7 +11,7 @@ public class HazardTests
     /// <summary>Puts the hazard kit where the first kit lies (x 3), so the first full jumps land on its platforms (x 6 and 12).</summary>
     static GameObject Place(string name)
     {
-        var kits = (PlatformDifficultyContainer[])typeof(GroundSpawner).GetField("kits", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundSpawner.instance);
+        var kits = Play.Kits();
         foreach (Transform t in Object.FindObjectsOfType<Transform>())
             if (t.parent == null && t.name.Contains("Kit") && t.position.x == 3f) t.gameObject.SetActive(false);
         GameObject kit = Object.Instantiate(kits[1].junglePlatforms.First(k => k.name == name));
@@ -51,7 +51,7 @@ public class HazardTests
             Assert.Equal(PlayerObject.PlayerStates.Grounded, Play.Player(1).currentState);
             Assert.True(PlayerController.instance.score > 900);
         }
-        var kits = (PlatformDifficultyContainer[])typeof(GroundSpawner).GetField("kits", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundSpawner.instance);
+        var kits = Play.Kits();
         Assert.Subset(passed, new System.Collections.Generic.HashSet<string>(kits[1].junglePlatforms.Select(k => k.name)) { "ToHardDoor", "HardBridge" });
         Play.NoErrors();
     }

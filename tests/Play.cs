@@ -78,6 +78,12 @@ public static class Play
 
     public static PlayerObject Player(int id) { return PlayerObject.players[id - 1]; }
 
+    /// <summary>The ground spawner's tiers as the scene laid them: easy, hazard, hard.</summary>
+    public static PlatformDifficultyContainer[] Kits()
+    {
+        return (PlatformDifficultyContainer[])typeof(GroundSpawner).GetField("kits", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GroundSpawner.instance);
+    }
+
     /// <summary>The object of that name that is on screen (active in the scene), or null.</summary>
     public static GameObject Find(string name) { return GameObject.Find(name); }
 

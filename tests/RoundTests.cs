@@ -195,7 +195,7 @@ public class RoundTests
     public void CoinArcsLayTheirCoinsEvenlyAlongTheCurve()
     {
         Play.Start();
-        var kits = (PlatformDifficultyContainer[])typeof(GroundSpawner).GetField("kits", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundSpawner.instance);
+        var kits = Play.Kits();
         GameObject kit = Object.Instantiate(kits[0].junglePlatforms[0]);
         CoinSpline spline = kit.GetComponentInChildren<CoinSpline>();
         Coin[] coins = spline.GetComponentsInChildren<Coin>(true);
