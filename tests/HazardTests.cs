@@ -147,6 +147,11 @@ public class HazardTests
         Assert.Equal((water.waveY[3] + water.waveY[4]) / 2f, water.SurfaceHeight(x, false), 4);
         Assert.Equal(water.waveY[3], water.SurfaceHeight(x, true), 4);
         Assert.Equal(0f, water.SurfaceHeight(5f, false));
+
+        // A still wave (no amplitude) beside it moves no sample.
+        water.waves.Add(new EnvironmentWaveSurface.WaveData { waveLength = 2f, amplitude = 0f, speed = 1f });
+        water.GenerateHeightField(0.5f);
+        Assert.Equal(2f * 3 / 7f, water.waveX[3], 4);
     }
 
     // ---------------------------------------------------------------- job 6: enemies
@@ -474,5 +479,11 @@ public class HazardTests
         first.m_rigidBody.velocity = Vector2.zero;
         Play.Run("frames 1");
         Assert.True(first.m_rigidBody.velocity.x > 0f);
+
+        RopeController controller = ropes.GetComponent<RopeController>();
+        controller.ropeNeedsUpdate = true;
+        Play.Run("frames 1");
+        Assert.Equal(1.5f, spring.distance);
+        Assert.Equal(1.5f, GameObject.Find("Rope Segment (2)").GetComponent<SpringJoint2D>().distance);
     }
 }

@@ -99,6 +99,12 @@ public class PoolTests
         Assert.InRange(counts[0], 2800, 3200);
         Assert.Equal(0, counts[2]);
 
+        // Taking out the only weighted item shares the whole among the rest.
+        ProbabilitySet<int> set = new ProbabilitySet<int>(1);
+        set.Add(2);
+        set.RemoveAt(0);
+        Assert.Equal(new[] { 100f }, set.weightings);
+
         int[] positions = { 3, 7 };
         Assert.True(Enumerable.Range(0, 50).Select(i => positions.GetRandom()).Distinct().Count() == 2);
     }

@@ -86,12 +86,23 @@ public class RewardTests
         Assert.Contains(RarityLevel.EPIC, rolls(5));
         Assert.Equal(0, GameController.instance.CoinParam);
 
+        int common = pc.commons[0];
         pc.commons.Clear();
         Assert.Equal(new[] { RarityLevel.UNCOMMON }, rolls(0));
         pc.uncommons.Clear();
         Assert.Equal(new[] { RarityLevel.RARE }, rolls(0));
         pc.rares.Clear();
         Assert.Equal(new[] { "Phoenix" }, Enumerable.Range(0, 20).Select(i => { EndOfRound.instance.UnlockRandomCharacter(true); return Revealed.name; }).Distinct());
+
+        // With only the restricted epic left there is nothing to unlock; an epic prize with only a
+        // common left falls through to it.
+        pc.epics.RemoveAll(id => pc.skinInfo[id].name != "Dragon");
+        EndOfRound.instance.UnlockRandomCharacter(true);
+        Assert.Equal("Dragon", pc.skinInfo[Assert.Single(pc.epics)].name);
+        pc.commons.Add(common);
+        pc.epics.Clear();
+        pc.Unlock(RarityLevel.EPIC);
+        Assert.Equal(common, CharacterReroll.Id);
         Play.NoErrors();
     }
 
@@ -103,7 +114,7 @@ public class RewardTests
         Assert.False(Interactable("UnlockButton"));
         int coins = GameController.instance.CoinParam;
         EndOfRound.instance.UnlockRandomCharacter();
-        Assert.Equal("You need ## More coins to unlock a new character", Play.Text("PopupText"));
+        Assert.Equal("You need " + (1000 - coins) + " More coins to unlock a new character", Play.Text("PopupText"));
         Assert.Equal(1000 - coins, EndOfRound.valRemaining);
         Assert.Equal(coins, GameController.instance.CoinParam);
         Assert.Null(Play.Find("RewardPanel"));
@@ -316,7 +327,7 @@ public class RewardTests
         Play.Run("click PlayButton");
         int offer = int.Parse(Play.Text("BonusCoins"));
         TapToucan();
-        Assert.Equal("Watch an ad for # coins?", Play.Text("PopupText"));
+        Assert.Equal("Watch an ad for " + offer + " coins?", Play.Text("PopupText"));
         Assert.Equal(GameStates.SOR, GameController.currentState);
         Assert.Equal(-1.5f, Play.Player(2).transform.position.x);
         Assert.Contains("Ad_Goat", AudioController.PlayedIds);

@@ -113,8 +113,11 @@ public class RoundTests
         GameController.currentState = GameStates.PLAYING;
         GroundScorer tipping = Object.FindObjectsOfType<GroundScorer>().First(g => g.myType == Stats.groundType.TIPPING);
         PlayerObject.lastBlockLanded = 0;
+        tipping.tippingTime = 2f;
         tipping.AddScore(ref PlayerObject.lastBlockLanded);
         Play.Run("frames 90");
+        Assert.True(tipping.GetComponent<Rigidbody2D>().isKinematic);
+        Play.Run("frames 60");
         Assert.Null(tipping.transform.parent);
         Assert.False(tipping.GetComponent<Rigidbody2D>().isKinematic);
     }

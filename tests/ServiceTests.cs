@@ -259,11 +259,11 @@ public class ServiceTests
         Assert.Equal(48, RemoteSync.FppTimerDurationHours);
     }
 
-    static PurchaseEventArgs Purchase(string product, string price, string payloadId)
+    static PurchaseEventArgs Purchase(string product, decimal price, string payloadId)
     {
         string payload = "{\"json\":\"{\\\"orderId\\\":\\\"" + payloadId + "\\\"}\",\"signature\":\"sig-" + payloadId + "\"}";
         string receipt = "{\"Store\":\"GooglePlay\",\"Payload\":" + System.Text.Json.JsonSerializer.Serialize(payload) + "}";
-        return new PurchaseEventArgs(new Product(new ProductDefinition(product), new ProductMetadata(price, "USD"), receipt));
+        return new PurchaseEventArgs(new Product(new ProductDefinition(product), new ProductMetadata("$" + price, price, "USD"), receipt));
     }
 
     [Fact]
@@ -273,8 +273,8 @@ public class ServiceTests
         for (int i = 0; i < 60; i++) UAManager.DeathMilstones();
         Assert.Equal(new[] { "1", "50" }, Tenjin().Events.Where(e => e.Name == "milstone_deaths").Select(e => e.Value));
 
-        UAManager.ValidateRecipt(Purchase("no_ads", "0.99", "a"));
-        UAManager.ValidateRecipt(Purchase("no_ads", "0.99", "a"));
+        UAManager.ValidateRecipt(Purchase("no_ads", 0.99m, "a"));
+        UAManager.ValidateRecipt(Purchase("no_ads", 0.99m, "a"));
         RecordingTenjin.TransactionRecord t = Assert.Single(Tenjin().Transactions);
         Assert.Equal("no_ads", t.ProductId);
         Assert.Equal(0.99, t.UnitPrice);
@@ -282,12 +282,12 @@ public class ServiceTests
         Assert.Equal("sig-a", t.Signature);
         Assert.DoesNotContain(Tenjin().Events, e => e.Name == "repeat_purchase");
 
-        UAManager.ValidateRecipt(Purchase("dragon", "1.99", "b"));
-        UAManager.ValidateRecipt(Purchase("fpp", "2.99", "c"));
+        UAManager.ValidateRecipt(Purchase("dragon", 1.99m, "b"));
+        UAManager.ValidateRecipt(Purchase("fpp", 2.99m, "c"));
         Assert.Equal(3, Tenjin().Transactions.Count);
         Assert.Single(Tenjin().Events, e => e.Name == "repeat_purchase");
 
-        UAManager.ValidateRecipt(new PurchaseEventArgs(new Product(new ProductDefinition("x"), new ProductMetadata("1", "USD"), "[]")));
+        UAManager.ValidateRecipt(new PurchaseEventArgs(new Product(new ProductDefinition("x"), new ProductMetadata("$1", 1m, "USD"), "[]")));
         Assert.Equal(3, Tenjin().Transactions.Count);
         Assert.Contains(Debug.errors, e => e.Contains("Could not validate purchase"));
     }

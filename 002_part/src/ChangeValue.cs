@@ -26,8 +26,9 @@ public class ChangeValue : MonoBehaviour
 	}
 	public void SetValue(string val)
 	{
-		if (m_slider != null)
-			m_slider.value = float.Parse(val);
+		float parsed;
+		if (m_slider != null && float.TryParse(val, out parsed))
+			m_slider.value = parsed;
 		if (m_input != null)
 			m_input.text = val;
 	}

@@ -431,23 +431,24 @@ public class CrossPromoPopUp : MonoBehaviour {
 	void OpenTenjin(string _tenjinCode) {
 		string url = "https://track.tenjin.io/v0/click/" + _tenjinCode;
 
-		string advId = null;
-		string err = null;
-		// The advertising ID arrives in a callback that may fire later, so advId can still be null
-		// when the URL is built.
+		// The advertising ID arrives in a callback that may fire later, so the URL is opened there;
+		// a platform without advertising IDs never calls back, and it is opened at once.
 		bool advertisingIdTrackingEnabled = Application.RequestAdvertisingIdentifierAsync(
 			(string advertisingId, bool trackingEnabled, string error) => {
-				advId = advertisingId;
-				err = error;
+				if (trackingEnabled)
+					url += "?advertising_id=" + advertisingId;
+
+				Debug.Log("Opening cross promo URL: " + url);
+
+				Application.OpenURL(url);
 			}
 		);
 
-		if (advertisingIdTrackingEnabled)
-			url += "?advertisting_id=" + advId;
-
-		Debug.Log("Opening cross promo URL: " + url);
-
-		Application.OpenURL(url);
+		if (!advertisingIdTrackingEnabled)
+		{
+			Debug.Log("Opening cross promo URL: " + url);
+			Application.OpenURL(url);
+		}
 	}
 
 	/// <summary>

@@ -77,7 +77,7 @@ public class CustomRopeSegmentSpawn : MonoBehaviour
             // player 1 below.
             ropeSegmentArr[t - 1].connectedTo[1] = rS;
             rS.lineRendMaterial = LineRendererMaterial;
-            firstSegment.transform.position = players[0].transform.position + Vector3.up * 1.5f + Vector3.right * (ropeLength / ropeSegments) * t * 0.95f;
+            firstSegment.transform.position = players[0].transform.position + Vector3.up * 1.5f + Vector3.right * (ropeLength / ropeSegments) * (t + 1) * 0.95f;
             ropeSegmentArr[t] = rS;
         }
 

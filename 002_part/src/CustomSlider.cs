@@ -20,20 +20,20 @@ public class CustomSlider : MonoBehaviour
 
     public void LerpSliderInTime(float startVal, float endVal, float time)
     {
-        // Each call starts a new coroutine without stopping earlier ones, and they share
-        // lerpTimer.
+        // Earlier lerps share lerpTimer, so they are stopped first.
+        StopAllCoroutines();
         StartCoroutine(LerpFillInTime(startVal, endVal, time));
     }
 
     public void LerpSliderBySpeed(float startVal, float endVal, float speed)
     {
+        StopAllCoroutines();
         StartCoroutine(LerpFillBySpeed(startVal, endVal, speed));
     }
 
     IEnumerator LerpFillInTime(float startVal, float endVal, float time)
     {
         lerpTimer = 0f;
-        // Ends after the last frame before t reaches 1, so the fill may stop just short of endVal.
         while (lerpTimer < time)
         {
             float t = lerpTimer / time;
@@ -41,6 +41,7 @@ public class CustomSlider : MonoBehaviour
             lerpTimer += Time.deltaTime;
             yield return null;
         }
+        fill.fillAmount = endVal;
     }
 
     IEnumerator LerpFillBySpeed(float startVal, float endVal, float speed)

@@ -27,10 +27,10 @@ public class DebugConsole : MonoBehaviour
     private int m_maxCount;
     private List<DebugLogEntry> m_entries = new List<DebugLogEntry>();
     /// <summary>
-    /// The rect is set from the screen size when the component is created and is not updated on a
+    /// The rect is set from the screen size when the component wakes and is not updated on a
     /// resize.
     /// </summary>
-    private Rect m_rect = new Rect(PaddingX, PaddingY, Screen.width - 2 * PaddingX, Screen.height - 2 * PaddingY);
+    private Rect m_rect;
     private float m_lineHeight;
 
     private static DebugConsole s_instance;
@@ -131,6 +131,7 @@ public class DebugConsole : MonoBehaviour
         else
         {
             s_instance = this;
+            m_rect = new Rect(PaddingX, PaddingY, Screen.width - 2 * PaddingX, Screen.height - 2 * PaddingY);
         }
     }
 

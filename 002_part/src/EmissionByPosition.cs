@@ -37,6 +37,7 @@ public class EmissionByPosition : MonoBehaviour
 
         if (timer > updateDelay)
         {
+            timer = 0;
             for (int i = 0; i < particleEffects.Length; i++)
             {
                 if (particleEffects[i] != null)

@@ -59,6 +59,11 @@ public class EmojiHandler : MonoBehaviour
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     // Use this for initialization
     private void Start()
     {
@@ -211,7 +216,7 @@ public class EmojiHandler : MonoBehaviour
         string savedEmojis = PlayerPrefs.GetString("EmojiUnlocked", string.Empty);
         // Trims a trailing separator so Split does not produce an empty last entry.
         savedEmojis = savedEmojis.TrimEnd('+');
-        string[] emojisSeperated = savedEmojis.Split('+');
+        string[] emojisSeperated = savedEmojis.Split(new[] { '+' }, System.StringSplitOptions.RemoveEmptyEntries);
         int emojiCount = emojisSeperated.Length;
         for (int i = 0; i < emojiCount; i++)
         {

@@ -309,7 +309,7 @@ public class EndOfRound : MonoBehaviour {
         if (GameController.instance.CoinParam >= unlockCost)
         {
             unlockCharButton.interactable = true;
-            jackPotButton.GetComponent<Animator>().SetTrigger("Idle");
+            unlockCharButton.GetComponent<Animator>().SetTrigger("Idle");
         }
         PlayerPrefs.SetInt("Interstitial", (int)Time.unscaledTime + GameController.instance.interstitialTimer);
 
@@ -397,8 +397,8 @@ public class EndOfRound : MonoBehaviour {
         }
         else
         {
-            UIPopup.DisplayTextSingleButton("You need ## More coins to unlock a new character", "Okay");
             valRemaining = unlockCost - GameController.instance.CoinParam;
+            UIPopup.DisplayTextSingleButton("You need " + valRemaining.ToString() + " More coins to unlock a new character", "Okay");
         }
 
         CrossPromoPopUp.instance.RemoveSmallIcon();
@@ -455,7 +455,7 @@ public class EndOfRound : MonoBehaviour {
         {
             if (PlayerController.instance.rares.Count == 0)
             {
-                if (PlayerController.instance.uncommons.Count != 0)
+                if (PlayerController.instance.uncommons.Count != 0 || PlayerController.instance.commons.Count != 0)
                 {
                     Unlock(RarityLevel.UNCOMMON);
                     return;

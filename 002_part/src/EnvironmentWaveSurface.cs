@@ -293,8 +293,8 @@ public class EnvironmentWaveSurface : MonoBehaviour
 				wave.frequency = 2.0f * Mathf.PI / wave.waveLength;
 				wave.phaseOffset = wave.speed * wave.frequency;
 				// q scales the horizontal shift (the chop) and is split across the wave count. A
-				// zero amplitude gives a division by zero.
-				wave.q = wave.chop / (wave.amplitude * wave.frequency * waves.Count);
+				// wave with no amplitude shifts nothing.
+				wave.q = wave.amplitude != 0 ? wave.chop / (wave.amplitude * wave.frequency * waves.Count) : 0;
 			}
 			else
 			{

@@ -72,9 +72,8 @@ public class FallingRock : MonoBehaviour
 						return;
 					}
 
-					// Translate uses self space by default, so passing transform.up makes the real
-					// direction depend on the rotation the Rotator spins.
-					transform.Translate(-transform.up * fallSpeed * Time.deltaTime);
+					// Straight down in world space, whatever rotation the Rotator spins.
+					transform.Translate(Vector3.down * fallSpeed * Time.deltaTime, Space.World);
 				}
 				break;
 		}

@@ -35,8 +35,8 @@ public class FlyingDragon : MonoBehaviour
     /// </summary>
     public void Init(float a_len, float a_waveHeight, float a_waveLength, int a_smoothness, float a_flyingSpeed)
     {
-        //Don't do any calculations if they're the same as the current values
-        if (Mathf.Approximately(length, a_len) && Mathf.Approximately(waveHeight, a_waveHeight) && Mathf.Approximately(waveLength, a_waveLength) && Mathf.Approximately(lineSmoothness, a_smoothness) && Mathf.Approximately(flyingSpeed, a_flyingSpeed))
+        //Don't do any calculations if they're the same as the current values and the points are built
+        if (localPoints != null && Mathf.Approximately(length, a_len) && Mathf.Approximately(waveHeight, a_waveHeight) && Mathf.Approximately(waveLength, a_waveLength) && Mathf.Approximately(lineSmoothness, a_smoothness) && Mathf.Approximately(flyingSpeed, a_flyingSpeed))
             return;
         gameObject.SetActive(false);
 
@@ -47,9 +47,9 @@ public class FlyingDragon : MonoBehaviour
         flyingSpeed = a_flyingSpeed;
         // Example: length 20, waveLength 5, smoothness 16 gives ceil(20 / 5 * 16) = 64 points.
         localPoints = new Vector3[Mathf.CeilToInt(length / waveLength * (lineSmoothness))];
-        // This reduces to length / lineSmoothness. With length 20 and smoothness 16 that is 1.25
-        // units between points.
-        segmentSize = (waveLength / lineSmoothness) * (length / waveLength);
+        // lineSmoothness points to each wave length, so the points span the length. With
+        // waveLength 5 and smoothness 16 that is 0.3125 units between points.
+        segmentSize = waveLength / lineSmoothness;
 
         pointsCount = localPoints.Length;
         colliderPoints = new Vector2[pointsCount];

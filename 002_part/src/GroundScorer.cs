@@ -167,9 +167,9 @@ public class GroundScorer : MonoBehaviour
 
                     if(eventTimer > 1)
                     {
-                        // eulerAngles.z lies in 0–360, so this releases the body for any angle
-                        // below 315 degrees.
-                        if(transform.rotation.eulerAngles.z < -45f || transform.rotation.eulerAngles.z < 360f - 45f)
+                        // eulerAngles.z lies in 0–360, so this releases the body once it has
+                        // tipped past 45 degrees either way.
+                        if(transform.rotation.eulerAngles.z > 45f && transform.rotation.eulerAngles.z < 360f - 45f)
                         {
                             m_rigidBody.isKinematic = false;
                         }

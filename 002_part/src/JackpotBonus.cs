@@ -118,7 +118,7 @@ public class JackpotBonus : MonoBehaviour
                     {
                         if (hit2D.collider.gameObject == gameObject)
                         {
-                            UIPopup.DisplayTextOptions("Watch an ad for # coins?", AdWatchCallback, UIPopup.Close, "Yes", "No");
+                            UIPopup.DisplayTextOptions("Watch an ad for " + coinsToAdd.ToString() + " coins?", AdWatchCallback, UIPopup.Close, "Yes", "No");
                             // Marks the input consumed so other tap handlers this frame ignore the
                             // same touch.
                             GameController.InputConsumed = true;

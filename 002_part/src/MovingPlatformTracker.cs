@@ -178,9 +178,10 @@ public class MovingPlatformTracker : MonoBehaviour
         int frame = Time.frameCount;
         // Only contacts whose normal lies within about 60 degrees of the down vector count as
         // standing on top.
-        if (Vector2.Dot(col.contacts[0].normal, up) > 0.5f)
+        PlayerObject playerObject = col.gameObject.GetPlayerScript();
+        if (playerObject != null && !players.Contains(playerObject) && Vector2.Dot(col.contacts[0].normal, up) > 0.5f)
         {
-            players.Add(col.gameObject.GetPlayerScript());
+            players.Add(playerObject);
         }
 
         // Touching again cancels a pending removal.
@@ -195,14 +196,15 @@ public class MovingPlatformTracker : MonoBehaviour
         int length = col.contacts.Length;
         if ((length > 0 && Vector2.Dot(col.contacts[0].normal, up) > 0.5f))
         {
-            if (!players.Contains(col.gameObject.GetPlayerScript()))
+            if (col.gameObject.GetPlayerScript() != null && !players.Contains(col.gameObject.GetPlayerScript()))
             {
                 players.Add(col.gameObject.GetPlayerScript());
             }
 
+            // Still on top, so a pending removal is cancelled.
             if (clearList.Contains(col.gameObject.GetPlayerScript()))
             {
-                players.Remove(col.gameObject.GetPlayerScript());
+                clearList.Remove(col.gameObject.GetPlayerScript());
             }
         }
     }

@@ -10,7 +10,7 @@ public class MuteScript : MonoBehaviour
 
         if(value)
         {
-            GetComponentInChildren<Text>().text = "Mute";
+            GetComponentInChildren<Text>().text = "Unmute";
         } else
         {
             GetComponentInChildren<Text>().text = "Mute";

@@ -31,6 +31,8 @@ public class Parallax : MonoBehaviour
 		{
 			base.transform.localPosition = startingLocalPos;
 		}
+		// Camera movement while disabled is not applied.
+		lastPos = m_cam.position;
 	}
 
 	private void Update()

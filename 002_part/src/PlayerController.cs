@@ -706,7 +706,7 @@ public class PlayerController : MonoBehaviour
         {
             if (instance.rares.Count == 0)
             {
-                if (instance.uncommons.Count == 0)
+                if (instance.uncommons.Count == 0 && instance.commons.Count == 0)
                 {
                     Unlock(RarityLevel.EPIC, eor);
                 } else
@@ -722,7 +722,9 @@ public class PlayerController : MonoBehaviour
         {
             if (instance.epics.Count == 0 || (!UIHandler.CanUnlockFppChar && instance.epics.Count == 1))
             {
-                Unlock(RarityLevel.RARE, eor);
+                // Nothing below epic is left either, so there is nothing to unlock.
+                if (instance.rares.Count + instance.uncommons.Count + instance.commons.Count > 0)
+                    Unlock(RarityLevel.RARE, eor);
                 return;
             }
             CharacterReroll.SkinIndex = UnityEngine.Random.Range(0, epics.Count);

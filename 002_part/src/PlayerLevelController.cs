@@ -42,8 +42,8 @@ public class PlayerLevelController : MonoBehaviour
 
             //level, exp collected, ropelen, maxRopePull
             newLevelData.expRequiredForLevel = int.Parse(strings[1]);
-            newLevelData.ropeLen = float.Parse(strings[2]);
-            newLevelData.maxPullSpeed = float.Parse(strings[3]);
+            newLevelData.ropeLen = float.Parse(strings[2], System.Globalization.CultureInfo.InvariantCulture);
+            newLevelData.maxPullSpeed = float.Parse(strings[3], System.Globalization.CultureInfo.InvariantCulture);
 
             allLevels[key] = newLevelData;
         }

@@ -399,7 +399,7 @@ public class PlayerObject : MonoBehaviour
                 {
                     if (m_anim.GetCurrentAnimatorStateInfo(0).IsName("Jumping"))
                     {
-                        if (Physics2D.Raycast(transform.position + Vector3.up * 1.5f, m_rigidBody.velocity.normalized, 5f, 1 << LayerMask.NameToLayer(GroundCollisionLayer) | 1 << LayerMask.NameToLayer(GroundCollisionLayer)))
+                        if (Physics2D.Raycast(transform.position + Vector3.up * 1.5f, m_rigidBody.velocity.normalized, 5f, 1 << LayerMask.NameToLayer(GroundCollisionLayer) | 1 << LayerMask.NameToLayer(NoJumpCollisionLayer)))
                         {
                             m_anim.SetTrigger("Landing");
                             m_anim.SetBool("Jump", false);
@@ -987,9 +987,11 @@ public class PlayerObject : MonoBehaviour
         // covers state changes made elsewhere while still inside.
         if (currentState != PlayerStates.Dead && col.gameObject.layer == LayerMask.NameToLayer(WaterCollisionLayer))
         {
+            // The splash plays on the step the player enters the water.
+            if (currentState != PlayerStates.InWater)
+                AudioController.Play("Underwater_Splash");
             currentState = PlayerStates.InWater;
 
-            AudioController.Play("Underwater_Splash");
             if (!AudioController.IsPlaying("Underwater_Loop"))
             {
                 AudioController.Play("Underwater_Loop");

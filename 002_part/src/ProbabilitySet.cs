@@ -71,6 +71,11 @@ public class ProbabilitySet<T> {
 			remainingWeight -= weightings[i];
 			nonRemainingWeight += weightings[i];
 		}
+		// With no weight left to scale, the items share the whole evenly.
+		if (nonRemainingWeight == 0f) {
+			EvenlyDistribute();
+			return;
+		}
 
 		for (int i = 0; i < count; i++) {
 			float percentage = weightings[i] / nonRemainingWeight;

@@ -44,9 +44,13 @@ public class RemoteSync : MonoBehaviour
         BannerAdEnabled = false;
 
 
-        // Handler is never removed, so a destroyed instance stays subscribed and every update
-        // rewrites the statics.
+        // Removed again when this instance is destroyed.
         RemoteSettings.Updated += new RemoteSettings.UpdatedEventHandler(UpdateRemoteSettings);
+    }
+
+    void OnDestroy()
+    {
+        RemoteSettings.Updated -= new RemoteSettings.UpdatedEventHandler(UpdateRemoteSettings);
     }
 
 

@@ -72,8 +72,9 @@ public class Link
         Vector2 delta = a.position - b.position;
         float distance = delta.magnitude;
 
-        // Relative error; e.g. rest 1, distance 2 gives -0.5. A zero distance divides by zero.
-        float errorFactor = (restingDistance - distance) / distance;
+        // Relative error; e.g. rest 1, distance 2 gives -0.5. Two points at one place have no
+        // direction to be pushed apart in.
+        float errorFactor = distance > 0f ? (restingDistance - distance) / distance : 0f;
 
         // Both ends move by 0.6 of the error each, so a pair with both free overshoots slightly
         // per pass.

@@ -112,13 +112,12 @@ public class RopeController : MonoBehaviour
 	{
 		if(ropeNeedsUpdate)
 		{
-            // While the flag is set, every spring is set to the full length each frame, not the
-            // per-segment share.
-            players[0].GetComponent<SpringJoint2D>().distance = totalRopeLength;
-            players[1].GetComponent<SpringJoint2D>().distance = totalRopeLength;
+            // While the flag is set, every spring takes its share of the length each frame.
+            players[0].GetComponent<SpringJoint2D>().distance = totalRopeLength / (float)numRopeSegments;
+            players[1].GetComponent<SpringJoint2D>().distance = totalRopeLength / (float)numRopeSegments;
 
 			for(int i = 1; i < numRopeSegments; ++i)
-				ropeSegments[i].GetComponent<SpringJoint2D>().distance = totalRopeLength;
+				ropeSegments[i].GetComponent<SpringJoint2D>().distance = totalRopeLength / (float)numRopeSegments;
 		}
 
 		m_lineRend.SetWidth(0.5f, 0.5f);

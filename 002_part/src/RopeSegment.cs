@@ -125,9 +125,8 @@ public class RopeSegment : MonoBehaviour
 
 				float dist2apply = distance * errorFactor;
 				Vector2 forceVec = lineVec * dist2apply;
-				// Weight runs from 1 to 4 as stretch beyond maxDistance grows, using squared
-				// distance against a plain distance.
-				float m_weight = 1f + (Mathf.Clamp(distToConnected - maxDistance, 0, maxDistance) / maxDistance) * 3f;
+				// Weight runs from 1 to 4 as stretch beyond maxDistance grows.
+				float m_weight = 1f + (Mathf.Clamp(Mathf.Sqrt(distToConnected) - maxDistance, 0, maxDistance) / maxDistance) * 3f;
 				connectedTo[i].GetComponent<Rigidbody2D>().AddForceAtPosition((forceVec + m_rigidBody.velocity / (float)numPulls * Time.fixedDeltaTime) * stiffnes * m_weight, connectedTo[i].transform.TransformPoint(connectedTo[i].offset));
 
 				hasBeenPulled = true;

@@ -33,7 +33,9 @@ public class ShareScreenButton : MonoBehaviour
             File.Delete(screenShotPath);
         }
 
-        byte[] fileBytes = ShareScreenSet.Inst.TakeScreenShot().EncodeToPNG();
+        Texture2D screenShot = ShareScreenSet.Inst.TakeScreenShot();
+        byte[] fileBytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         File.WriteAllBytes(screenShotPath, fileBytes);
 
         // Sharing waits in a coroutine until the file exists, then hands the text and path to
@@ -60,7 +62,9 @@ public class ShareScreenButton : MonoBehaviour
                 File.Delete(screenShotPath);
             }
 
-            byte[] fileBytes = ShareScreenSet.Inst.TakeScreenShot().EncodeToPNG();
+            Texture2D screenShot = ShareScreenSet.Inst.TakeScreenShot();
+            byte[] fileBytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
             File.WriteAllBytes(screenShotPath, fileBytes);
 
             StartCoroutine(DelayedShare(screenShotPath, text));

@@ -49,13 +49,12 @@ public class SpiderDeath : MonoBehaviour
         for (int i = 0; i < deadPlayers.Count; ++i)
         {
             deadPlayers[i].transform.position += posDiff.asVec3();
+        }
 
-            // The timer is shared, so each captured player advances it again on every step; two
-            // players make it run down twice as fast.
-            if (deathTimer.Update(Time.fixedDeltaTime))
-            {
-                deadPlayers[i].KillBothPlayers("Grabbed by spider");
-            }
+        // The timer advances once a step, however many players are held.
+        if (deadPlayers.Count > 0 && deathTimer.Update(Time.fixedDeltaTime))
+        {
+            deadPlayers[0].KillBothPlayers("Grabbed by spider");
         }
 
         lastPos = trackedObject.position;

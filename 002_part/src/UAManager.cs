@@ -29,7 +29,7 @@ public class UAManager : MonoBehaviour {
 	//-----------Purchase revenue tracking  https://support.tenjin.io/hc/en-us/articles/202324039-Sending-IAP-Info-With-Tenjin-Code-
 	public static void ValidateRecipt( PurchaseEventArgs args)
 	{
-		string price = args.purchasedProduct.metadata.localizedPriceString; //Price of purchase
+		decimal price = args.purchasedProduct.metadata.localizedPrice; //Price of purchase
 		string currency = args.purchasedProduct.metadata.isoCurrencyCode; //Short currancy code
 		string productId = args.purchasedProduct.definition.id; //name of product ie: char_cat
 
@@ -43,15 +43,13 @@ public class UAManager : MonoBehaviour {
 			string _Store = (string)purchase["Store"];
 			string _Payload = (string)purchase["Payload"];
 
-			double numPrice = 0;
-			// If the localized price string does not parse, for example because it has a currency
-			// symbol, numPrice stays 0 and the transaction is sent with zero revenue.
-			double.TryParse(price, out numPrice);
+			double numPrice = (double)price;
 
 			Dictionary<string, object> receiptWrapper2 = MiniJson.JsonDecode((string)_Payload) as Dictionary<string, object>;
 
-			string receiptJson = (string)receiptWrapper2["json"];
-			string receiptSignature = (string)receiptWrapper2["signature"];
+			// A payload that is not a JSON object (an App Store receipt) is sent as the receipt itself.
+			string receiptJson = receiptWrapper2 != null ? (string)receiptWrapper2["json"] : _Payload;
+			string receiptSignature = receiptWrapper2 != null ? (string)receiptWrapper2["signature"] : null;
 
 			// The raw payload is the PlayerPrefs key, so each receipt is sent once. A repeat call
 			// with the same payload only sets the flag again.

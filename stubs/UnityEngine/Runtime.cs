@@ -255,10 +255,9 @@ namespace UnityEngine
 
         public static void Quit() { Engine.Quit(); }
 
-        /// <summary>No advertising id on this machine: the callback says so and tracking is off.</summary>
+        /// <summary>No advertising id on this machine: the platform does not support them, so there is no callback.</summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
-            delegateMethod(string.Empty, false, "No advertising identifier");
             return false;
         }
 
