@@ -433,7 +433,7 @@ public class CrossPromoPopUp : MonoBehaviour {
 
 		// The advertising ID arrives in a callback that may fire later, so the URL is opened there;
 		// a platform without advertising IDs never calls back, and it is opened at once.
-		bool advertisingIdTrackingEnabled = Application.RequestAdvertisingIdentifierAsync(
+		Application.AdvertisingIdentifierCallback openURL =
 			(string advertisingId, bool trackingEnabled, string error) => {
 				if (trackingEnabled)
 					url += "?advertising_id=" + advertisingId;
@@ -441,14 +441,11 @@ public class CrossPromoPopUp : MonoBehaviour {
 				Debug.Log("Opening cross promo URL: " + url);
 
 				Application.OpenURL(url);
-			}
-		);
+			};
 
+		bool advertisingIdTrackingEnabled = Application.RequestAdvertisingIdentifierAsync(openURL);
 		if (!advertisingIdTrackingEnabled)
-		{
-			Debug.Log("Opening cross promo URL: " + url);
-			Application.OpenURL(url);
-		}
+			openURL(null, false, null);
 	}
 
 	/// <summary>
