@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 14: the level select, a challenge level won on the finish line, its reward, retry and quit.</summary>
+/// <summary>The level select, a challenge level won on the finish line, its reward, retry and quit.</summary>
 public class ChallengeTests
 {
     static void Jump(int hold) { Play.Run("hold " + hold + ";frames 30"); }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
 
-/// <summary>Jobs 5-7: surfaces, enemies and level pieces, met in the hazard kits laid after the first kit.</summary>
+/// <summary>Surfaces, enemies and level pieces, met in the hazard kits laid after the first kit.</summary>
 public class HazardTests
 {
     static readonly PlayerObject.PlayerStates Dead = PlayerObject.PlayerStates.Dead;
@@ -56,7 +56,7 @@ public class HazardTests
         Play.NoErrors();
     }
 
-    // ---------------------------------------------------------------- job 5: surfaces
+    // ---------------------------------------------------------------- surfaces
 
     /// <summary>The front player lands at x 6 and the back one jumps short into the gap after it (x 8 to 10).</summary>
     const string JumpShort = "click PlayButton;hold 40;frames 5;hold 20";
@@ -154,7 +154,7 @@ public class HazardTests
         Assert.Equal(2f * 3 / 7f, water.waveX[3], 4);
     }
 
-    // ---------------------------------------------------------------- job 6: enemies
+    // ---------------------------------------------------------------- enemies
 
     [Fact]
     public void TheSnakeStrikesAPlayerHoppingShortBesideItAndTheEntranceSetsTheBoulderRolling()
@@ -339,7 +339,7 @@ public class HazardTests
         Assert.True(warning.activeSelf);
     }
 
-    // ---------------------------------------------------------------- job 7: level pieces
+    // ---------------------------------------------------------------- level pieces
 
     [Fact]
     public void AMovingPlatformCarriesThePlayerThatLandsOnIt()

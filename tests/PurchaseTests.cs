@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 12-13: the character select carousel, selecting a character, and the purchases.</summary>
+/// <summary>The character select carousel, selecting a character, and the purchases.</summary>
 public class PurchaseTests
 {
     static CharacterSelect Open()

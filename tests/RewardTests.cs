@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 8-11: unlock for coins, the jackpot, the spin wheel and the bonus animal.</summary>
+/// <summary>Unlock for coins, the jackpot, the spin wheel and the bonus animal.</summary>
 public class RewardTests
 {
     const string Round = "hold 40;frames 30;hold 20;frames 210";
@@ -31,7 +31,7 @@ public class RewardTests
 
     static int Multiplier(string reel) { return int.Parse(Play.Text(reel).Substring(2)); }
 
-    // ---------------------------------------------------------------- job 8: unlock for coins
+    // ---------------------------------------------------------------- unlock for coins
 
     [Fact]
     public void UnlockingForCoinsRevealsACharacterAndEquipNowPlaysWithIt()
@@ -165,7 +165,7 @@ public class RewardTests
         Play.NoErrors();
     }
 
-    // ---------------------------------------------------------------- job 9: jackpot
+    // ---------------------------------------------------------------- jackpot
 
     [Fact]
     public void EveryFifthRoundAWatchedAdMultipliesTheRoundsCoins()
@@ -239,7 +239,7 @@ public class RewardTests
         Play.NoErrors();
     }
 
-    // ---------------------------------------------------------------- job 10: spin wheel
+    // ---------------------------------------------------------------- spin wheel
 
     [Fact]
     public void ASpinForAnAdGivesTheEpicFirstAndCountsDownToTheNext()
@@ -310,7 +310,7 @@ public class RewardTests
         Play.NoErrors();
     }
 
-    // ---------------------------------------------------------------- job 11: bonus animal
+    // ---------------------------------------------------------------- bonus animal
 
     static void TapToucan()
     {

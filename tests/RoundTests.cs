@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1-4: the menu, a round of jumps, coins, and death to the next round.</summary>
+/// <summary>The menu, a round of jumps, coins, and death to the next round.</summary>
 public class RoundTests
 {
     static void Jump() { Play.Run("hold 40;frames 30"); }

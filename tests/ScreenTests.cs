@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 15-18: emojis, popups and the back key, pause and settings, the debug console.</summary>
+/// <summary>Emojis, popups and the back key, pause and settings, the debug console.</summary>
 public class ScreenTests
 {
     static EmojiPopup Bubble(int player) { return Play.Player(player).myEmojiHandler.GetComponentInChildren<EmojiPopup>(); }
@@ -16,7 +16,7 @@ public class ScreenTests
 
     static string[] Saved() { return PlayerPrefs.GetString("EmojiUnlocked").Split('+').OrderBy(s => s).ToArray(); }
 
-    // ---------------------------------------------------------------- job 15: emojis
+    // ---------------------------------------------------------------- emojis
 
     [Fact]
     public void AFirstCoinPopsTheCoinEmojiWhichFadesBackAndLightsItsTrophy()
@@ -108,7 +108,7 @@ public class ScreenTests
         Play.NoErrors();
     }
 
-    // ---------------------------------------------------------------- job 16: popups and the back key
+    // ---------------------------------------------------------------- popups and the back key
 
     [Fact]
     public void EscapeOnTheMenuAndStartScreenAsksToQuitAndYesEndsTheGame()
@@ -213,7 +213,7 @@ public class ScreenTests
         Play.NoErrors();
     }
 
-    // ---------------------------------------------------------------- job 17: pause and settings
+    // ---------------------------------------------------------------- pause and settings
 
     [Fact]
     public void PauseStopsTheRoundAndPressingItAgainResumes()
@@ -290,7 +290,7 @@ public class ScreenTests
         Assert.Equal(0, PlayerController.currentSkin);
     }
 
-    // ---------------------------------------------------------------- job 18: debug console and logging
+    // ---------------------------------------------------------------- debug console and logging
 
     [Fact]
     public void MessagesGoToTheConsoleOnScreenOrNowhere()

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using Notifications = Assets.SimpleAndroidNotifications.NotificationManager;
 
-/// <summary>Jobs 19-22: notifications, share, cross promotion, and the outside services.</summary>
+/// <summary>Notifications, share, cross promotion, and the outside services.</summary>
 public class ServiceTests
 {
     const string TenjinKey = "YOUR_TENJIN_API_KEY";
@@ -33,7 +33,7 @@ public class ServiceTests
 
     static bool Active(string name) { return Play.Find(name) != null; }
 
-    // ---------------------------------------------------------------- end to end, one per job
+    // ---------------------------------------------------------------- end to end
 
     [Fact]
     public void FirstUnlockAsksForNotificationsRoundsScheduleThemAndTheNextUnlockAsksToRate()
