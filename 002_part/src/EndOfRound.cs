@@ -67,8 +67,7 @@ public class EndOfRound : MonoBehaviour {
         jackPotSlider.value = PlayerPrefs.GetInt("JackpotTurns", turnsBetweenJackpot);
         // The slider shows the fraction still missing. For example, 30 coins toward a cost of 100
         // gives 1 - 0.3 = 0.7. The clamp keeps it at 0 once coins reach the cost.
-        var val = 1 - Mathf.Clamp((float)GameController.instance.CoinParam / (float)unlockCost,0, 1);
-        coinSlider.value = (float)val;
+        coinSlider.value = 1 - Mathf.Clamp((float)GameController.instance.CoinParam / unlockCost, 0, 1);
 
         unlockCharButton.onClick.AddListener(() => { GameCenterHandler.UnlockAchievement("ACHIEVEMENT_ID"); });
     }
@@ -165,7 +164,7 @@ public class EndOfRound : MonoBehaviour {
         var startingCoinVal = coinSlider.value;
         var startingJackpotVal = jackPotSlider.value;
         // Same remaining-fraction formula as in Awake, floored at 0 but not clamped above 1.
-        var endValue = 1 - (float)GameController.instance.CoinParam / (float)unlockCost;
+        var endValue = 1 - (float)GameController.instance.CoinParam / unlockCost;
         if (endValue < 0)
             endValue = 0;
 
@@ -189,7 +188,7 @@ public class EndOfRound : MonoBehaviour {
         PlayerPrefs.SetInt("JackpotTurns", turnsUntilJackpot);
         PlayerPrefs.Save();
         StopCoroutine("LerpSliders");
-        coinSlider.value = 1 - Mathf.Clamp((float)GameController.instance.CoinParam / (float)unlockCost, 0, 1);
+        coinSlider.value = 1 - Mathf.Clamp((float)GameController.instance.CoinParam / unlockCost, 0, 1);
         jackPotSlider.value = turnsUntilJackpot;
         CrossPromoPopUp.instance.RemoveSmallIcon();
     }
@@ -203,7 +202,7 @@ public class EndOfRound : MonoBehaviour {
         if (PlayerController.instance.AllCharactersUnlocked())
         {
             UIPopup.DisplayTextSingleButton("There are no more characters to unlock.", "Okay");
-            this.gameObject.SetActive(false);
+            gameObject.SetActive(false);
             return;
         }
 
@@ -267,7 +266,7 @@ public class EndOfRound : MonoBehaviour {
         AudioController.Play("Jackpot_Spin");
         // One above the full count, so the decrement in OnDisable leaves exactly
         // turnsBetweenJackpot. For example, 10 + 1 becomes 10.
-        turnsUntilJackpot = turnsUntilJackpot = turnsBetweenJackpot + 1;
+        turnsUntilJackpot = turnsBetweenJackpot + 1;
         createJackpotIllusion();
 
         //Analytic integration for custom advertised ads which show in game.
@@ -579,5 +578,5 @@ public class EndOfRound : MonoBehaviour {
     /// <summary>
     /// Screen position passed to the cross-promo icon when no coins were collected this round.
     /// </summary>
-    public static UnityEngine.Vector2 crossPromoIconPosition = new UnityEngine.Vector2(460, 440);
+    public static Vector2 crossPromoIconPosition = new Vector2(460, 440);
 }

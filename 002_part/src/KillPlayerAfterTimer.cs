@@ -6,14 +6,14 @@ using UnityEngine;
 public class KillPlayerAfterTimer : OnEvent
 {
 	[SerializeField]
-	private Timer timer = default(Timer);
+	private Timer timer;
 
 	private void Update()
 	{
-		if (this.hasplayed && this.timer.Update(Time.deltaTime))
+		if (hasplayed && timer.Update(Time.deltaTime))
 		{
 			// hasplayed stays set only when onceOff is on.
-			PlayerController.instance.Players[0].KillBothPlayers("Time death from " + base.gameObject.name);
+			PlayerController.instance.Players[0].KillBothPlayers("Time death from " + gameObject.name);
 		}
 	}
 }

@@ -25,10 +25,10 @@ public class OnEvent : MonoBehaviour
 
 	[SerializeField]
 	[EnumFlags]
-	protected OnEvent.AnimationTiming animationPlayTimes;
+	protected AnimationTiming animationPlayTimes;
 
 	[SerializeField]
-	private bool onceOff = default(bool);
+	private bool onceOff;
 
 	[NonSerialized]
 	public bool hasplayed;
@@ -40,29 +40,29 @@ public class OnEvent : MonoBehaviour
 	{
 	}
 
-	private void CheckEvent(OnEvent.AnimationTiming time)
+	private void CheckEvent(AnimationTiming time)
 	{
 		// Fires only when every bit of time is set in the mask, and never after a once-off event
 		// has already played.
-		if (this.hasplayed || (this.animationPlayTimes & time) != time)
+		if (hasplayed || (animationPlayTimes & time) != time)
 		{
 			return;
 		}
-		if (this.onceOff)
+		if (onceOff)
 		{
-			this.hasplayed = true;
+			hasplayed = true;
 		}
-		this.OnEventTrigger();
+		OnEventTrigger();
 	}
 
 	protected virtual void Awake()
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.Awake);
+		CheckEvent(AnimationTiming.Awake);
 	}
 
 	protected virtual void Start()
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.Start);
+		CheckEvent(AnimationTiming.Start);
 	}
 
 	/// <summary>
@@ -70,15 +70,15 @@ public class OnEvent : MonoBehaviour
 	/// </summary>
 	protected virtual void OnDisable()
 	{
-		if (this.shouldResetOnDisable)
+		if (shouldResetOnDisable)
 		{
-			this.hasplayed = false;
+			hasplayed = false;
 		}
 	}
 
 	protected virtual void OnEnable()
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnEnable);
+		CheckEvent(AnimationTiming.OnEnable);
 	}
 
 	/// <summary>
@@ -86,41 +86,41 @@ public class OnEvent : MonoBehaviour
 	/// </summary>
 	protected virtual void OnCollisionEnter(Collision col)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnCollisionEnter);
+		CheckEvent(AnimationTiming.OnCollisionEnter);
 	}
 
 	protected virtual void OnCollisionEnter2D(Collision2D col)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnCollisionEnter);
+		CheckEvent(AnimationTiming.OnCollisionEnter);
 	}
 
 	protected virtual void OnCollisionExit(Collision col)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnCollisionExit);
+		CheckEvent(AnimationTiming.OnCollisionExit);
 	}
 
 	protected virtual void OnCollisionExit2D(Collision2D col)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnCollisionExit);
+		CheckEvent(AnimationTiming.OnCollisionExit);
 	}
 
 	protected virtual void OnTriggerEnter(Collider other)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnTriggerEnter);
+		CheckEvent(AnimationTiming.OnTriggerEnter);
 	}
 
 	protected virtual void OnTriggerEnter2D(Collider2D other)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnTriggerEnter);
+		CheckEvent(AnimationTiming.OnTriggerEnter);
 	}
 
 	protected virtual void OnTriggerExit(Collider other)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnTriggerExit);
+		CheckEvent(AnimationTiming.OnTriggerExit);
 	}
 
 	protected virtual void OnTriggerExit2D(Collider2D other)
 	{
-		this.CheckEvent(OnEvent.AnimationTiming.OnTriggerExit);
+		CheckEvent(AnimationTiming.OnTriggerExit);
 	}
 }

@@ -26,15 +26,15 @@ public class PointMass
     /// Points above the higher player are clamped down and any upward velocity reversed, so the
     /// rope never rises over its ends.
     /// </summary>
-    public void Update(float playerMidPoint)
+    public void Update(float highestPlayerY)
     {
         if(!pinned)
         {
             velocity = position - positionLastFrame;
 
-            if(position.y > playerMidPoint)
+            if(position.y > highestPlayerY)
             {
-                position.y = playerMidPoint;
+                position.y = highestPlayerY;
 
                 if(velocity.y > 0)
                 {
@@ -183,7 +183,7 @@ public class Rope : MonoBehaviour
 		ropePoints[0].position = players[0].transform.position;
 		ropePoints[ropePoints.Length - 1].position = players[1].transform.position;
 
-		float minPoint = Mathf.Max(players[0].transform.position.y, players[1].transform.position.y);
+		float highestPlayerY = Mathf.Max(players[0].transform.position.y, players[1].transform.position.y);
 
 		// Three relaxation passes per step before integrating points, trading stiffness for cost.
 		for(int i = 0; i < 3; ++i)
@@ -196,7 +196,7 @@ public class Rope : MonoBehaviour
 
 		for(int i = 0; i < ropePoints.Length; ++i)
 		{
-			ropePoints[i].Update(minPoint);
+			ropePoints[i].Update(highestPlayerY);
 		}
 	}
 
@@ -251,12 +251,12 @@ public class Rope : MonoBehaviour
 
 		for(int i = 1; i < ropeSegments + 1; ++i)
 		{
-			ropePositions[i].x = Mathf.Lerp(startpoint.x, endpoint.x, (float)i / ((float)ropeSegments + 1f));
-			ropePositions[i].y = Mathf.Lerp(startpoint.y, endpoint.y, (float)i / ((float)ropeSegments + 1f));
+			ropePositions[i].x = Mathf.Lerp(startpoint.x, endpoint.x, (float)i / (ropeSegments + 1f));
+			ropePositions[i].y = Mathf.Lerp(startpoint.y, endpoint.y, (float)i / (ropeSegments + 1f));
 
 			// Half sine over the interior points, 0 at ends and largest mid-rope; sag depth is
 			// half the slack.
-			float t = (float)i / ((float)ropeSegments + 1f) * 180 * Mathf.Deg2Rad;
+			float t = (float)i / (ropeSegments + 1f) * 180 * Mathf.Deg2Rad;
 			float sin = Mathf.Sin(t);
 
 			if (Input.GetKeyDown(KeyCode.K))

@@ -53,7 +53,7 @@ public class RopeController : MonoBehaviour
 		spring2D.autoConfigureDistance = false;
         spring2D.autoConfigureConnectedAnchor = false;
         // Each spring gets an equal share; e.g. length 10 over 5 segments is 2.
-        spring2D.distance = totalRopeLength / (float)numRopeSegments;
+        spring2D.distance = totalRopeLength / numRopeSegments;
 		spring2D.anchor = new Vector2(0, 1.25f);
         spring2D.connectedAnchor = new Vector2( 0, 0 );
 		spring2D.frequency = ropeFrequency;
@@ -82,7 +82,7 @@ public class RopeController : MonoBehaviour
 			spring2D = ropeSegments[i].AddComponent<SpringJoint2D>();
 			spring2D.autoConfigureDistance = false;
             spring2D.autoConfigureConnectedAnchor = false;
-            spring2D.distance = totalRopeLength / (float)numRopeSegments;
+            spring2D.distance = totalRopeLength / numRopeSegments;
             spring2D.connectedAnchor = new Vector2( 0, 0 );
 			spring2D.frequency = ropeFrequency;
 			spring2D.connectedBody = ropeSegments[i - 1].GetComponent<Rigidbody2D>();
@@ -101,7 +101,7 @@ public class RopeController : MonoBehaviour
         spring2D = players[1].gameObject.AddComponent<SpringJoint2D>();
 		spring2D.autoConfigureDistance = false;
         spring2D.autoConfigureConnectedAnchor = false;
-        spring2D.distance = totalRopeLength / (float)numRopeSegments;
+        spring2D.distance = totalRopeLength / numRopeSegments;
 		spring2D.anchor = new Vector2(0, 1.25f);
         spring2D.connectedAnchor = new Vector2( 0, 0 );
 		spring2D.frequency = ropeFrequency;
@@ -113,11 +113,11 @@ public class RopeController : MonoBehaviour
 		if(ropeNeedsUpdate)
 		{
             // While the flag is set, every spring takes its share of the length each frame.
-            players[0].GetComponent<SpringJoint2D>().distance = totalRopeLength / (float)numRopeSegments;
-            players[1].GetComponent<SpringJoint2D>().distance = totalRopeLength / (float)numRopeSegments;
+            players[0].GetComponent<SpringJoint2D>().distance = totalRopeLength / numRopeSegments;
+            players[1].GetComponent<SpringJoint2D>().distance = totalRopeLength / numRopeSegments;
 
 			for(int i = 1; i < numRopeSegments; ++i)
-				ropeSegments[i].GetComponent<SpringJoint2D>().distance = totalRopeLength / (float)numRopeSegments;
+				ropeSegments[i].GetComponent<SpringJoint2D>().distance = totalRopeLength / numRopeSegments;
 		}
 
 		m_lineRend.SetWidth(0.5f, 0.5f);

@@ -78,17 +78,17 @@ public class RopeSegment : MonoBehaviour
 	void Update () 
 	{
 		if (GameController.PAUSE)
-			return;;
+			return;
 		if (connectedTo.Length == 2)
 		{
 			m_lineRend.SetPosition(0, connectedTo[0].transform.TransformPoint(connectedTo[0].offset));
-            m_lineRend.SetPosition(1, this.transform.TransformPoint(offset));
+            m_lineRend.SetPosition(1, transform.TransformPoint(offset));
             m_lineRend.SetPosition(2, connectedTo[1].transform.TransformPoint(connectedTo[1].offset));
 		}
 
 		if (connectedTo.Length == 1)
 		{
-            m_lineRend.SetPosition(0, this.transform.TransformPoint(offset));
+            m_lineRend.SetPosition(0, transform.TransformPoint(offset));
             m_lineRend.SetPosition(1, connectedTo[0].transform.TransformPoint(connectedTo[0].offset));
 		}
 
@@ -113,21 +113,21 @@ public class RopeSegment : MonoBehaviour
 
 		for(int i = 0; i < connectedTo.Length; ++i)
 		{
-            float distToConnected = ((Vector2)(connectedTo[i].transform.TransformPoint(connectedTo[i].offset) - transform.TransformPoint(offset))).sqrMagnitude;
+            float sqrDistToConnected = ((Vector2)(connectedTo[i].transform.TransformPoint(connectedTo[i].offset) - transform.TransformPoint(offset))).sqrMagnitude;
 
-			if(distToConnected > distanceSqr)
+			if(sqrDistToConnected > distanceSqr)
 			{
 				// Ratio of squared lengths, so force rises with the square of the stretch; e.g.
 				// double distance gives 4.
-				float errorFactor = distToConnected / distanceSqr;
+				float errorFactor = sqrDistToConnected / distanceSqr;
 
 				Vector2 lineVec = ((Vector2)(transform.TransformPoint(offset) - connectedTo[i].transform.TransformPoint(connectedTo[i].offset)).normalized);
 
 				float dist2apply = distance * errorFactor;
 				Vector2 forceVec = lineVec * dist2apply;
 				// Weight runs from 1 to 4 as stretch beyond maxDistance grows.
-				float m_weight = 1f + (Mathf.Clamp(Mathf.Sqrt(distToConnected) - maxDistance, 0, maxDistance) / maxDistance) * 3f;
-				connectedTo[i].GetComponent<Rigidbody2D>().AddForceAtPosition((forceVec + m_rigidBody.velocity / (float)numPulls * Time.fixedDeltaTime) * stiffnes * m_weight, connectedTo[i].transform.TransformPoint(connectedTo[i].offset));
+				float weight = 1f + (Mathf.Clamp(Mathf.Sqrt(sqrDistToConnected) - maxDistance, 0, maxDistance) / maxDistance) * 3f;
+				connectedTo[i].GetComponent<Rigidbody2D>().AddForceAtPosition((forceVec + m_rigidBody.velocity / numPulls * Time.fixedDeltaTime) * stiffnes * weight, connectedTo[i].transform.TransformPoint(connectedTo[i].offset));
 
 				hasBeenPulled = true;
 
