@@ -7,7 +7,7 @@ public class DestroyAllChildren : MonoBehaviour
     {
         // The child count is read once; Destroy is deferred to the end of the frame, so
         // GetChild(i) stays valid throughout.
-        for (int i = 0, p = transform.childCount; i < p; i++)
+        for (int i = 0, childCount = transform.childCount; i < childCount; i++)
         {
             Destroy(transform.GetChild(i).gameObject);
         }

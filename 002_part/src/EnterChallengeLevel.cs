@@ -85,7 +85,7 @@ public class EnterChallengeLevel : MonoBehaviour
         // Listeners are cleared first because this runs on every enable; otherwise EnterLevel
         // would be added again each time.
         GetComponent<Button>().onClick.RemoveAllListeners();
-        timer.gameObject.SetActive(false);
+        timer.SetActive(false);
         // Equal means this is the current level: it gets the border and can be entered. Below it
         // is locked with no listener.
         if (levelProg == levelData.levelID)

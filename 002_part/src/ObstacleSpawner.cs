@@ -103,8 +103,8 @@ public class ObstacleSpawner : MonoBehaviour
                 crystal.ResetObject();
                 break;
             case Obstacles.FallingRock:
-                FallingRock rock2 = currentObstacle.GetComponentInChildren<FallingRock>();
-                rock2.ResetObject();
+                FallingRock fallingRock = currentObstacle.GetComponentInChildren<FallingRock>();
+                fallingRock.ResetObject();
                 break;
 
             case Obstacles.Dragon:

@@ -20,7 +20,7 @@ public class PFXStartLifeTimeModifiier : MonoBehaviour
 		// authored start size.
 		if (GetComponentInParent<PlayerObject>() != null)
 		{
-			Object.Destroy(this);
+			Destroy(this);
 			return;
 		}
 		for (int i = 0; i < myPFX.Length; i++)
@@ -37,7 +37,7 @@ public class PFXStartLifeTimeModifiier : MonoBehaviour
 			{
 				// Size follows the parent's X scale, halved: a default of 1 under a parent scaled
 				// 4 gives 2.
-				myPFX[i].PFX.startSize = myPFX[i].defaultSize * base.transform.parent.lossyScale.x / 2f;
+				myPFX[i].PFX.startSize = myPFX[i].defaultSize * transform.parent.lossyScale.x / 2f;
 			}
 		}
 	}

@@ -40,21 +40,21 @@ public class PlatformWobble : MonoBehaviour
 		if (activeCollisions > 0)
 		{
 			// Average player x is mapped to 0 at the collider's left edge and 1 at its right edge.
-			float num = 0f;
+			float position = 0f;
 			for (int i = 0; i < activeCollisions; i++)
 			{
-				num += collisionObjects[i].position.x;
+				position += collisionObjects[i].position.x;
 			}
-			num /= (float)activeCollisions;
-			num -= base.transform.position.x + colliderXOffset;
-			num += colliderSize / 2f;
-			num /= colliderSize;
+			position /= activeCollisions;
+			position -= transform.position.x + colliderXOffset;
+			position += colliderSize / 2f;
+			position /= colliderSize;
 			// Position 0 gives +15 degrees, 1 gives -15, and the centre gives 0, so the platform
 			// tips toward the players' side; values past the edges extrapolate beyond 15.
-			float b = Mathf.Lerp(maxRotationAngle, 0f - maxRotationAngle, num);
+			float targetAngle = Mathf.Lerp(maxRotationAngle, -maxRotationAngle, position);
 			// Rotation eases toward the target at rotationSpeed degrees per second instead of
 			// snapping.
-			rot.z = Mathf.MoveTowards(rot.z, b, rotationSpeed * Time.fixedDeltaTime);
+			rot.z = Mathf.MoveTowards(rot.z, targetAngle, rotationSpeed * Time.fixedDeltaTime);
 			rotationObj.rotation = Quaternion.Euler(rot);
 		}
 		else

@@ -148,8 +148,7 @@ public class PlayerObject : MonoBehaviour
         m_cam = Camera.main.GetComponent<CameraScript>();
         m_collider = GetComponent<Collider2D>();
 
-        GameObject[] tempArray = new GameObject[10];
-        GameObject[] startWallHits = new GameObject[10];
+        GameObject[] prewarmed = new GameObject[10];
 
         // Only the player that starts with the turn clears the shared static pool. That way the
         // pool is emptied once per scene load, not once per player.
@@ -163,12 +162,12 @@ public class PlayerObject : MonoBehaviour
         // loop runs for each player, so the pool can hold up to twenty.
         for (int i = 0; i < 10; i++)
         {
-            tempArray[i] = wallHitPFX.RetrieveOrCreate(landingPFX.gameObject);
+            prewarmed[i] = wallHitPFX.RetrieveOrCreate(landingPFX.gameObject);
         }
 
         for (int i = 0; i < 10; i++)
         {
-            wallHitPFX.Recycle(tempArray[i]);
+            wallHitPFX.Recycle(prewarmed[i]);
         }
 
         // These statics outlive a scene reload, so they are reset here on every Start.
@@ -528,7 +527,7 @@ public class PlayerObject : MonoBehaviour
         if (transform.position.x < otherPlayerObject.transform.position.x)
         {
             float distance = Mathf.Abs(transform.position.x - otherPlayerObject.transform.position.x);
-            int leng = currentJumpCurve.length;
+            int keyCount = currentJumpCurve.length;
 
             // Scale = 1 + gap / the curve's last key time. A gap of 3 with a last key at 6 gives
             // 1.5, so both key times and key values are multiplied by 1.5.
@@ -538,9 +537,9 @@ public class PlayerObject : MonoBehaviour
 
             RaycastHit2D[] results = new RaycastHit2D[1];
 
-            Keyframe[] newKeys = new Keyframe[leng];
+            Keyframe[] newKeys = new Keyframe[keyCount];
 
-            for (int i = 0; i < leng; i++)
+            for (int i = 0; i < keyCount; i++)
             {
                 newKeys[i] = new Keyframe(currentJumpCurve.keys[i].time * jumpSpeedScale, currentJumpCurve.keys[i].value * jumpSpeedScale, currentJumpCurve.keys[i].inTangent, currentJumpCurve.keys[i].outTangent);
             }
@@ -562,18 +561,17 @@ public class PlayerObject : MonoBehaviour
     {
         // jumpSpeed gives progress per 1/60 s frame. Dividing by 0.016666 and multiplying by
         // fixedDeltaTime keeps the pace in real time: at 0.02 s the step is 1.2 × the curve value.
-        float deltaY = PlayerVars.instance.jumpSpeed.Evaluate(currentJumpTimer) / 0.016666f;
-        deltaY *= Time.fixedDeltaTime;
-        currentJumpTimer += deltaY;
+        float timerStep = PlayerVars.instance.jumpSpeed.Evaluate(currentJumpTimer) / 0.016666f;
+        timerStep *= Time.fixedDeltaTime;
+        currentJumpTimer += timerStep;
 
         // Horizontal offset is the share of JumpTime used times the arc's full width. With width 9
         // at half time, x = 4.5.
         float x = currentJumpCurve.keys[currentJumpCurve.length - 1].time * (currentJumpTimer / JumpTime);
-        // maxY equals the stretch factor, since the arc's last key time is divided by the base
-        // curve's. Dividing the height by it undoes the value scaling, so a stretched jump goes
-        // further but no higher.
-        float maxY = currentJumpCurve.keys[currentJumpCurve.length - 1].time / PlayerVars.instance.jumpCurve.keys[PlayerVars.instance.jumpCurve.length - 1].time;
-        Vector3 newPosition = new Vector3(jumpStartPos.x + x, jumpStartPos.y + (currentJumpCurve.Evaluate(x) / maxY), 0f);
+        // The stretch factor: the arc's last key time divided by the base curve's. Dividing the
+        // height by it undoes the value scaling, so a stretched jump goes further but no higher.
+        float stretch = currentJumpCurve.keys[currentJumpCurve.length - 1].time / PlayerVars.instance.jumpCurve.keys[PlayerVars.instance.jumpCurve.length - 1].time;
+        Vector3 newPosition = new Vector3(jumpStartPos.x + x, jumpStartPos.y + (currentJumpCurve.Evaluate(x) / stretch), 0f);
         Vector2 dir = (newPosition - lastPos).normalized;
 
         RaycastHit2D hit = Physics2D.BoxCast(transform.TransformPoint(m_collider.offset), (m_collider as BoxCollider2D).size, transform.rotation.eulerAngles.z, dir, Vector3.Distance(lastPos, newPosition), 1 << LayerMask.NameToLayer(GroundCollisionLayer) | 1 << LayerMask.NameToLayer("Death") | 1 << LayerMask.NameToLayer(NoJumpCollisionLayer));
@@ -827,9 +825,9 @@ public class PlayerObject : MonoBehaviour
             bool onGround = false;
 
             ContactPoint2D[] hits = col.contacts;
-            int leng = hits.Length;
+            int contactCount = hits.Length;
             Vector2 up = new Vector2(0f, 1f);
-            for (int i = 0; i < leng; i++)
+            for (int i = 0; i < contactCount; i++)
             {
                 // A dot above 0.25 means the normal is within about 75° of straight up, so the
                 // contact counts as floor rather than wall.

@@ -27,7 +27,7 @@ public class SkyBoxTile : MonoBehaviour
     {
         instance = this;
 
-        startPos = this.transform.position;
+        startPos = transform.position;
 
         // Each prefab is spawned twice, so there are twice as many instances as prefabs, all
         // placed offset apart along x.
