@@ -3,14 +3,13 @@ using UnityEngine;
 public class ChildMaterialModifier : MonoBehaviour {
 
 	public static void ChangeChildMaterialColour(Transform parentObject, Color col){
-		Renderer[] temp = parentObject.GetComponentsInChildren<Renderer>();
-		int size = temp.Length;
-		for(int i = 0; i < temp.Length; i++){
+		Renderer[] renderers = parentObject.GetComponentsInChildren<Renderer>();
+		for(int i = 0; i < renderers.Length; i++){
 			// Renderer.material gives a per-renderer instance, so shared materials on other
 			// objects are not recoloured.
-			Material tempMat = temp[i].material;
-			tempMat.SetColor("_Color",col);
-			temp[i].material = tempMat;
+			Material material = renderers[i].material;
+			material.SetColor("_Color",col);
+			renderers[i].material = material;
 		}
 	}
 }

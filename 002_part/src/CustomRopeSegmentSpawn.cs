@@ -33,8 +33,8 @@ public class CustomRopeSegmentSpawn : MonoBehaviour
         ropeSegmentArr = new RopeSegment[ropeSegments];
 
         //creating first rope segment
-        GameObject firstSegment = new GameObject();
-        RopeSegment rS = firstSegment.AddComponent<RopeSegment>();
+        GameObject segmentObject = new GameObject();
+        RopeSegment rS = segmentObject.AddComponent<RopeSegment>();
         // Rest and stretch lengths are split per link; for example ropeLength 10 over 5 segments
         // gives 2 each.
         rS.distance = ropeLength / ropeSegments;
@@ -51,7 +51,7 @@ public class CustomRopeSegmentSpawn : MonoBehaviour
         rS.lineRendMaterial = LineRendererMaterial;
         // Links are laid out to the right of player 0 at 95% of their rest spacing and 1.5 units
         // up, so the rope starts slightly slack.
-        firstSegment.transform.position = players[0].transform.position + Vector3.up * 1.5f + Vector3.right * (ropeLength / ropeSegments) * 0.95f;
+        segmentObject.transform.position = players[0].transform.position + Vector3.up * 1.5f + Vector3.right * (ropeLength / ropeSegments) * 0.95f;
         rS.Init();
         ropeSegmentArr[0] = rS;
 
@@ -64,8 +64,8 @@ public class CustomRopeSegmentSpawn : MonoBehaviour
         for (int t = 1; t < ropeSegments; t++)
         {
             //creating next rope segment
-            firstSegment = new GameObject();
-            rS = firstSegment.AddComponent<RopeSegment>();
+            segmentObject = new GameObject();
+            rS = segmentObject.AddComponent<RopeSegment>();
             rS.distance = ropeLength / ropeSegments;
             rS.maxDistance = ropeStretchLength / ropeSegments;
             rS.stiffnes = stiffness;
@@ -77,7 +77,7 @@ public class CustomRopeSegmentSpawn : MonoBehaviour
             // player 1 below.
             ropeSegmentArr[t - 1].connectedTo[1] = rS;
             rS.lineRendMaterial = LineRendererMaterial;
-            firstSegment.transform.position = players[0].transform.position + Vector3.up * 1.5f + Vector3.right * (ropeLength / ropeSegments) * (t + 1) * 0.95f;
+            segmentObject.transform.position = players[0].transform.position + Vector3.up * 1.5f + Vector3.right * (ropeLength / ropeSegments) * (t + 1) * 0.95f;
             ropeSegmentArr[t] = rS;
         }
 

@@ -179,7 +179,7 @@ public class GameController : MonoBehaviour
     {
         defaultAudioSnapshot.TransitionTo(0.3f);
         // Every death counts, including challenge restarts and reset-button presses.
-        totalRoundsPlayed = ++totalRoundsPlayed;
+        totalRoundsPlayed++;
         PlayerPrefs.SetInt("RoundsPlayed", totalRoundsPlayed);
 
         // EXP is not updated when the round ends from the EOR state.

@@ -56,8 +56,6 @@ public class GroundScorer : MonoBehaviour
         col = GetComponentInChildren<Collider2D>();
         xSize = col.bounds.size.x;
 
-        int m_highscore = PlayerPrefs.GetInt("HighScore");
-
         //Find the rotation point
         rotationPoint = col.bounds.center - new Vector3(0,col.bounds.extents.y, 0);
 

@@ -21,7 +21,7 @@ public class PFXPlay : MonoBehaviour
 	private void PlayPFX()
 	{
 		// The effect only plays while this object is within the camera view.
-		if (CameraScript.instance.CheckPointInCamera(base.transform))
+		if (CameraScript.instance.CheckPointInCamera(transform))
 		{
 			pfx.Play();
 		}

@@ -47,7 +47,7 @@ public class PlayerController : MonoBehaviour
             return m_score;
         }
         set 
-        {        string scoreString = value.ToString();
+        {
             StartCoroutine(UpdateScoreText(m_score, value, (value - m_score)*.002f));
             m_score = value;
 
@@ -271,7 +271,7 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            ropeColor = Color.Lerp(new Color(0,1, 0), new Color(1, 0,0), (Vector3.Distance(Players[0].transform.position, Players[1].transform.position) - ropeLen) / (ropeTolerance));
+            ropeColor = Color.Lerp(new Color(0,1, 0), new Color(1, 0,0), (distance - ropeLen) / (ropeTolerance));
         }
 
 #if !UNITY_IOS
@@ -313,21 +313,21 @@ public class PlayerController : MonoBehaviour
 
     IEnumerator UpdateScoreText(float oldScore, float newScore, float timeToLerp)
     {
-        Text[] textObject = MonkeyUIController.instance.gameUIController.scores;
+        Text[] scoreTexts = MonkeyUIController.instance.gameUIController.scores;
         float timer = 0;
         while (timer < timeToLerp)
         {
             AudioController.Play("Score_Tick");
             timer += Time.deltaTime;
-            for(int i = 0; i < textObject.Length; i++)
+            for(int i = 0; i < scoreTexts.Length; i++)
             {
                 string scoreValue = Mathf.Lerp(oldScore, newScore, timer / timeToLerp).ToString("000");
-                textObject[i].text = scoreValue;
+                scoreTexts[i].text = scoreValue;
                 if (UIChallengeScoreUpdater.inst != null)
                 {
                     UIChallengeScoreUpdater.inst.UpdateText(scoreValue);
                 }
-                RectTransform rect = textObject[i].rectTransform;
+                RectTransform rect = scoreTexts[i].rectTransform;
                 rect.localScale += Vector3.one * Time.deltaTime * 0.5f;
             }
             yield return null;
@@ -335,14 +335,14 @@ public class PlayerController : MonoBehaviour
 
         timer = 0;
 
-        Vector3 size = textObject[0].rectTransform.localScale;
+        Vector3 size = scoreTexts[0].rectTransform.localScale;
         while (timer < timeToLerp * 0.2f)
         {
             timer += Time.deltaTime;
 
-            for (int i = 0; i < textObject.Length; i++)
+            for (int i = 0; i < scoreTexts.Length; i++)
             {
-                textObject[i].rectTransform.localScale = Vector3.Lerp(size, defaultScoreFontSize, timer / (timeToLerp * 0.2f));
+                scoreTexts[i].rectTransform.localScale = Vector3.Lerp(size, defaultScoreFontSize, timer / (timeToLerp * 0.2f));
             }
             yield return null;
         }
@@ -627,8 +627,8 @@ public class PlayerController : MonoBehaviour
 
         if (updateSlider)
         {
-            float startLerp = (float)(oldExp - oldLevelData.expRequiredForLevel) / (float)(newLevelData.expRequiredForLevel - oldLevelData.expRequiredForLevel);
-            float endLerp = (float)(currentExp - oldLevelData.expRequiredForLevel) / (float)(newLevelData.expRequiredForLevel - oldLevelData.expRequiredForLevel);
+            float startLerp = (float)(oldExp - oldLevelData.expRequiredForLevel) / (newLevelData.expRequiredForLevel - oldLevelData.expRequiredForLevel);
+            float endLerp = (float)(currentExp - oldLevelData.expRequiredForLevel) / (newLevelData.expRequiredForLevel - oldLevelData.expRequiredForLevel);
 
             EndOfRound.instance.UpdateEXPSlider(startLerp, endLerp, 0.25f);
         }

@@ -32,7 +32,7 @@ public class RewardMeshSpawner : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        Locator = this.transform;
+        Locator = transform;
         
         // Both spawned meshes hang under this holder so scale and rotation reset act on them
         // together.
@@ -174,7 +174,7 @@ public class RewardMeshSpawner : MonoBehaviour
         }
     }
     
-    public virtual void SetupEquipNowButton(int id, params UnityEngine.Events.UnityAction[] func)
+    public virtual void SetupEquipNowButton(int id, params UnityAction[] func)
     {
         // Clears earlier listeners so repeated setup does not stack equip actions.
         equipNowButton.onClick.RemoveAllListeners();
@@ -197,7 +197,7 @@ public class RewardMeshSpawner : MonoBehaviour
         }
     }
 
-    public virtual void SetAwesomeButtonFunc(params UnityEngine.Events.UnityAction[] func)
+    public virtual void SetAwesomeButtonFunc(params UnityAction[] func)
     {
         awesomeButton.onClick.RemoveAllListeners();
         

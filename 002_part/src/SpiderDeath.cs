@@ -38,13 +38,13 @@ public class SpiderDeath : MonoBehaviour
     void FixedUpdate()
     {
         posDiff = trackedObject.position.xy() - lastPos;
-        Vector2 posDiff2 = posDiff;
+        Vector2 offsetDelta = posDiff;
         // The world movement is divided by scale because the collider offset is in local space;
         // with scale 2 a move of 1 changes the offset by 0.5.
-        posDiff2.x /= transform.localScale.x;
-        posDiff2.y /= transform.localScale.y;
+        offsetDelta.x /= transform.localScale.x;
+        offsetDelta.y /= transform.localScale.y;
 
-        m_col.offset += posDiff2;
+        m_col.offset += offsetDelta;
 
         for (int i = 0; i < deadPlayers.Count; ++i)
         {
