@@ -101,11 +101,10 @@ public class ChallengeModePrefab : MonoBehaviour
 		if (PlayerPrefs.GetInt(key,1) == levelID)
 		{
 			//Show reward popup, unlock character etc.
-			string name = PlayerController.instance.skinInfo[characterUnlockID].name;
+			string skinName = PlayerController.instance.skinInfo[characterUnlockID].name;
 			AdventRewardMeshSpawner.instances[challengeType].SetObjectsToSpawn(PlayerController.instance.skinInfo[characterUnlockID].player1Model, PlayerController.instance.skinInfo[characterUnlockID].player2Model, PlayerController.instance.skinInfo[characterUnlockID].name);
 
-			string enName = name;
-			SkinManager.UnlockChar(enName);
+			SkinManager.UnlockChar(skinName);
 			AdventRewardMeshSpawner.instances[challengeType].SetObjectsToSpawn(PlayerController.instance.skinInfo[characterUnlockID].player1Model, PlayerController.instance.skinInfo[characterUnlockID].player2Model, PlayerController.instance.skinInfo[characterUnlockID].name);
 			AdventRewardMeshSpawner.instances[challengeType].transform.parent.gameObject.SetActive(true);
 			AdventRewardMeshSpawner.instances[challengeType].SetupEquipNowButton(characterUnlockID, new UnityEngine.Events.UnityAction[]{ delegate() { 

@@ -97,36 +97,35 @@ public class CharacterSelect : MonoBehaviour {
 			containers[i].transform.SetParent(playerLocator.transform);
 			containers[i].transform.localScale = Vector3.one;
 			containers[i].AddComponent<LayoutElement>();
-			Vector3 temp = containers[i].transform.localPosition;
+			Vector3 localPos = containers[i].transform.localPosition;
 			// Pushed forward in z so the models draw in front of the UI.
-			temp.z = -20.0f;
-			containers[i].transform.localPosition = temp;
+			localPos.z = -20.0f;
+			containers[i].transform.localPosition = localPos;
 
-			GameObject temp1 = Instantiate(skinInfo[i].player1Model);
-			temp1.transform.SetParent(containers[i].transform);
-			temp1.transform.localScale = new Vector3(charScale,charScale,charScale);
-			temp1.transform.localPosition = player1Pos;
-			temp1.transform.Rotate(new Vector3(0,90,0));
+			GameObject player1 = Instantiate(skinInfo[i].player1Model);
+			player1.transform.SetParent(containers[i].transform);
+			player1.transform.localScale = new Vector3(charScale,charScale,charScale);
+			player1.transform.localPosition = player1Pos;
+			player1.transform.Rotate(new Vector3(0,90,0));
 
-			GameObject temp2 = Instantiate(skinInfo[i].player2Model);
-			temp2.transform.SetParent(containers[i].transform);
-			temp2.transform.localScale = new Vector3(charScale,charScale,charScale);
-			temp2.transform.localPosition = player2Pos;
-			temp2.transform.Rotate(new Vector3(0,90,0));
+			GameObject player2 = Instantiate(skinInfo[i].player2Model);
+			player2.transform.SetParent(containers[i].transform);
+			player2.transform.localScale = new Vector3(charScale,charScale,charScale);
+			player2.transform.localPosition = player2Pos;
+			player2.transform.Rotate(new Vector3(0,90,0));
 
             if (skinInfo[i].showRopeOnCharSelect) {
                 GameObject ropePreviewTemp = Instantiate(MonkeyUIController.instance.previewRopePrefab);
                 ropePreviewTemp.transform.SetParent(containers[i].transform, false);
 
-                int index = i;
                 PreviewRope newRope = ropePreviewTemp.GetComponent<PreviewRope>();
-                newRope.SetMat(skinInfo[index].ropeMat);
-                newRope.SetPos(skinInfo[index].previewRopePositions);
+                newRope.SetMat(skinInfo[i].ropeMat);
+                newRope.SetPos(skinInfo[i].previewRopePositions);
                 // Rope width follows the container scale so it shrinks with the model when off
                 // centre.
-                newRope.SetWidth(skinInfo[index].previewRopeWidth * containers[i].transform.localScale.x);
+                newRope.SetWidth(skinInfo[i].previewRopeWidth * containers[i].transform.localScale.x);
 
-                previewRopes.Add(index, newRope);
+                previewRopes.Add(i, newRope);
             }
 
 			if(!SkinManager.unlockedCharacters.Contains(skinInfo[i].name))
@@ -140,10 +139,9 @@ public class CharacterSelect : MonoBehaviour {
 			SetLayerRecursively(containers[i], LayerMask.NameToLayer("UI"));
 		}
 
-		float tempIntervals = playerLocator.GetComponent<RectTransform>().sizeDelta.x-playerLocator.padding.left-playerLocator.padding.right;
 		// Each slot's share of the content width, which equals spacing since the width was built
 		// from spacing times count.
-		intervals = (tempIntervals) / skinInfo.Length;
+		intervals = (playerLocator.GetComponent<RectTransform>().sizeDelta.x-playerLocator.padding.left-playerLocator.padding.right) / skinInfo.Length;
 
 		float width = playerLocator.GetComponent<RectTransform>().sizeDelta.x-playerLocator.padding.left-playerLocator.padding.right;
 		width /= containers.Length;
@@ -186,7 +184,7 @@ public class CharacterSelect : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		for(int i = containers.Length, j = 0; j < i; j++){
+		for(int count = containers.Length, j = 0; j < count; j++){
 			// Container x converted into the same frame as the strip's anchored position, relative
 			// to its centre.
 			float pos = containers[j].GetComponent<RectTransform>().anchoredPosition.x-playerLocator.padding.left-((playerLocator.GetComponent<RectTransform>().sizeDelta.x-playerLocator.padding.left-playerLocator.padding.right)/2);
@@ -201,16 +199,16 @@ public class CharacterSelect : MonoBehaviour {
 			// A character becomes current once it is within half a spacing of the centre; each
 			// only triggers once while centred.
 			if(dis <= playerLocator.spacing/2 && dis > -playerLocator.spacing/2 && current != j){
-				bool x = skinInfo[j].showRopeOnCharSelect;
+				bool showRope = skinInfo[j].showRopeOnCharSelect;
 				// After a forced refresh current is out of range, so it is pointed at j to keep
 				// the skinInfo lookup valid.
-				if(current >= i)
+				if(current >= count)
 					current = j;
 				EnableAndDisableButton(skinInfo[current].myButton, false);
 				EnableAndDisableButton(skinInfo[j].myButton, true);
 
                 current = j;
-                if (x) {
+                if (showRope) {
                     ShowRope(current);
                 }
 

@@ -337,7 +337,7 @@ public class CrossPromoPopUp : MonoBehaviour {
 		List<int> selectedAdIndexes = new List<int>();
 
 		// Caps attempts at 51 rolls so repeated misses cannot loop forever.
-		int ifLoop = 0;
+		int attempts = 0;
 
 		while (selectedAds.Count < tripleImages.Length) {
 			int index = 0;
@@ -354,8 +354,8 @@ public class CrossPromoPopUp : MonoBehaviour {
 				selectedAdIndexes.Add(index);
 			}
 
-			ifLoop++;
-			if (ifLoop > 50) {
+			attempts++;
+			if (attempts > 50) {
 				break;
 			}
 		}
@@ -372,9 +372,6 @@ public class CrossPromoPopUp : MonoBehaviour {
 		for (int i = 0; i < tripleImages.Length; i++) {
 			Button button = tripleImages[i].GetComponent<Button>();
 			button.onClick.RemoveAllListeners();
-
-			string android = selectedAds[i].androidBundleID;
-			string apple = selectedAds[i].appleID;
 
 			// Copied into a local so each button's listener captures its own ad rather than the
 			// loop variable.
@@ -443,8 +440,8 @@ public class CrossPromoPopUp : MonoBehaviour {
 				Application.OpenURL(url);
 			};
 
-		bool advertisingIdTrackingEnabled = Application.RequestAdvertisingIdentifierAsync(openURL);
-		if (!advertisingIdTrackingEnabled)
+		bool requestSupported = Application.RequestAdvertisingIdentifierAsync(openURL);
+		if (!requestSupported)
 			openURL(null, false, null);
 	}
 

@@ -13,7 +13,7 @@ public class CrystalNotifier : MonoBehaviour
         fallingCrystal.enabled = true;
         // Disabling a MonoBehaviour does not stop trigger callbacks, so this line does not by
         // itself prevent repeat calls.
-        this.enabled = false;
+        enabled = false;
     }
 
 }

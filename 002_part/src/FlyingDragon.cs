@@ -86,9 +86,6 @@ public class FlyingDragon : MonoBehaviour
 
     void LateUpdate()
     {
-        //Set our position to a variable so we can cache the result
-        Vector3 ourPos = transform.position;
-
         /*Iterate through all the points on the line, update the Y position of our
           points based on the length of our line, and offset every point to follow
           the line (because the Line Renderer uses world position and is scaled

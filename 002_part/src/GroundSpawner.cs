@@ -259,16 +259,14 @@ public class GroundSpawner : MonoBehaviour {
             {
                 kits[i].isSpawned = true;
 
-                int transCount = speedPlatformStack[i].Count();
+                int poolCount = speedPlatformStack[i].Count();
 
                 //Adding the normal kit pieces to the active platform recyclelist.
 
-                for(int poolIndex = 0; poolIndex < transCount; poolIndex++)
+                for(int poolIndex = 0; poolIndex < poolCount; poolIndex++)
                 {
                     activeSpeedPlatformStack.Recycle(speedPlatformStack[i][poolIndex]);
                 }
-
-                int count = transitionPlatformStack.Length;
 
                 for (int p = 0; p < transitionPlatformStack[i].Length; p++)
                 {
@@ -304,8 +302,8 @@ public class GroundSpawner : MonoBehaviour {
             {
                 kits[i].isSpawned = false;
                 //recycle every platform still in use from the previous stack, or if deactivated, do nothing.
-                int transCount = speedPlatformStack[i].Count();
-                for (int p = 0; p < transCount; p++)
+                int poolCount = speedPlatformStack[i].Count();
+                for (int p = 0; p < poolCount; p++)
                 {
                     activeSpeedPlatformStack.RemoveFromPool(speedPlatformStack[i][p]);
                 }

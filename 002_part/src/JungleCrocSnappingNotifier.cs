@@ -16,9 +16,7 @@ public class JungleCrocSnappingNotifier : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D col)
     {
-        bool isOpen = jungleCrocSnapping.IsOpen;
-
-        if (isOpen)
+        if (jungleCrocSnapping.IsOpen)
         {
             jungleCrocSnapping.PlayAnim(animToPlay);
         }

@@ -41,7 +41,7 @@ public class JungleRollingRock : MonoBehaviour
         //Play the rock sound loop
         if (!soundPlayed)
         {
-            AudioController.Play("Boulder_lp", this.transform);
+            AudioController.Play("Boulder_lp", transform);
             soundPlayed = true;
         }
     }

@@ -9,9 +9,9 @@ public class MovingPlatformTracker : MonoBehaviour
     Vector2 lastPos;
     Vector2 posDiff;
     /// <summary>
-    /// Despite its name this points down; a contact normal close to it means the player is on top.
+    /// A contact normal close to it means the player is on top.
     /// </summary>
-    Vector2 up = new Vector2(0, -1);
+    Vector2 down = new Vector2(0, -1);
 
     /// <summary>
     /// Holds at most two players; FixedUpdate only moves the first two.
@@ -175,11 +175,10 @@ public class MovingPlatformTracker : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D col)
     {
-        int frame = Time.frameCount;
         // Only contacts whose normal lies within about 60 degrees of the down vector count as
         // standing on top.
         PlayerObject playerObject = col.gameObject.GetPlayerScript();
-        if (playerObject != null && !players.Contains(playerObject) && Vector2.Dot(col.contacts[0].normal, up) > 0.5f)
+        if (playerObject != null && !players.Contains(playerObject) && Vector2.Dot(col.contacts[0].normal, down) > 0.5f)
         {
             players.Add(playerObject);
         }
@@ -194,7 +193,7 @@ public class MovingPlatformTracker : MonoBehaviour
     private void OnCollisionStay2D(Collision2D col)
     {
         int length = col.contacts.Length;
-        if ((length > 0 && Vector2.Dot(col.contacts[0].normal, up) > 0.5f))
+        if ((length > 0 && Vector2.Dot(col.contacts[0].normal, down) > 0.5f))
         {
             if (col.gameObject.GetPlayerScript() != null && !players.Contains(col.gameObject.GetPlayerScript()))
             {
@@ -211,7 +210,6 @@ public class MovingPlatformTracker : MonoBehaviour
 
     private void OnCollisionExit2D(Collision2D col)
     {
-        int frame = Time.frameCount;
         PlayerObject playerObject = col.gameObject.GetPlayerScript();
         if (playerObject != null)
         {

@@ -6,9 +6,9 @@ public class MuteScript : MonoBehaviour
     private void OnEnable()
     {
         // Volume exactly 0 counts as muted.
-        var value = AudioController.GetGlobalVolume() == 0.0f ? true : false;
+        bool isMuted = AudioController.GetGlobalVolume() == 0.0f;
 
-        if(value)
+        if(isMuted)
         {
             GetComponentInChildren<Text>().text = "Unmute";
         } else

@@ -6,7 +6,7 @@ public class Parallax : MonoBehaviour
 
 	private Vector3 lastPos;
 
-	private Vector3 difference = default(Vector3);
+	private Vector3 difference;
 
 	private Vector3 currentPos;
 
@@ -20,16 +20,16 @@ public class Parallax : MonoBehaviour
 
 	private void Awake()
 	{
-		startingLocalPos = base.transform.localPosition;
+		startingLocalPos = transform.localPosition;
 		m_cam = Camera.main.transform;
-		lastPos = m_cam.transform.position;
+		lastPos = m_cam.position;
 	}
 
 	private void OnEnable()
 	{
 		if (resetOnEnable)
 		{
-			base.transform.localPosition = startingLocalPos;
+			transform.localPosition = startingLocalPos;
 		}
 		// Camera movement while disabled is not applied.
 		lastPos = m_cam.position;
@@ -41,7 +41,7 @@ public class Parallax : MonoBehaviour
 		// Only the camera's movement since the previous frame is applied, so a layer moves by that
 		// delta scaled per axis by speed rather than tracking an absolute position.
 		difference = currentPos - lastPos;
-		base.transform.position += IcyUtils.ScaleVec(difference, speed);
+		transform.position += IcyUtils.ScaleVec(difference, speed);
 		lastPos = currentPos;
 	}
 }

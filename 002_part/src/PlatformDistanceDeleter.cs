@@ -21,13 +21,13 @@ public class PlatformDistanceDeleter : MonoBehaviour
 	{
 		// The distance check runs about once a second rather than every frame.
 		currentCheck -= Time.deltaTime;
-		if (!(currentCheck < 0f))
+		if (currentCheck >= 0f)
 		{
 			return;
 		}
 		// Cleanup fires once the camera is more than three platform widths past this platform,
 		// e.g. xSize 5 means 15 units beyond its x.
-		if (cameraObj.transform.position.x > base.transform.position.x + scorer.xSize * 3f)
+		if (cameraObj.transform.position.x > transform.position.x + scorer.xSize * 3f)
 		{
 			scorer.Cleanup();
 		}

@@ -5,6 +5,6 @@ public class PlayAnim : MonoBehaviour
 	public void PlayAnimation ()
 	{
         // Plays the state named "BoxSpin" on this object's Animator, which must exist here.
-        this.GetComponent<Animator>().Play("BoxSpin");
+        GetComponent<Animator>().Play("BoxSpin");
 	}
 }

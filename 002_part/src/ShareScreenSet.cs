@@ -30,15 +30,15 @@ public class ShareScreenSet : MonoBehaviour
 			Vector3 localPos = characterArt[i].transform.localPosition;
 			Quaternion localRot = characterArt[i].transform.localRotation;
 			Destroy(characterArt[i]);
-			GameSkin player = PlayerController.instance.skinInfo[PlayerController.currentSkin];
-			characterArt[i] = Instantiate(i == 0 ? player.player1Model : player.player2Model);
+			GameSkin skin = PlayerController.instance.skinInfo[PlayerController.currentSkin];
+			characterArt[i] = Instantiate(i == 0 ? skin.player1Model : skin.player2Model);
 			characterArt[i].transform.SetParent(parentT);
 			characterArt[i].transform.localPosition = localPos;
 			characterArt[i].transform.localRotation = localRot;
 			Animator an = characterArt[i].GetComponent<Animator>();
 			// Each model gets its own copy of the animator controller instead of sharing the
 			// skin's asset.
-			an.runtimeAnimatorController = Instantiate(i == 0 ? player.playerAnimatorController : player.playerAnimatorController2);
+			an.runtimeAnimatorController = Instantiate(i == 0 ? skin.playerAnimatorController : skin.playerAnimatorController2);
 		}
 	}
 
